@@ -123,9 +123,9 @@ namespace IXVEVO.Vision.Dirctr.DNA
         /// DBUpdater shares them.
         /// </summary>
         private static IDataBaseProvider _dbProvider = SetupDBConnection();
-        private string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\IXVEVO\\VALNOREN";
-        private string storageSubPath = "\\storage\\";
-        private string archiveSubPath = "\\archive\\";
+        private string appDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "IXVEVO", "VALNOREN");
+        private string storageSubPath = "storage";
+        private string archiveSubPath = "archive";
         private Dictionary<string, string> updateTables = new Dictionary<string, string>();
         private Dictionary<string, List<DataRow>> updateInfo = new Dictionary<string, List<DataRow>>();
         private bool foundOriginalDB = false;
@@ -197,7 +197,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
             // Dynamic rows are read before extraction, while the old DADiags file is still in
             // place. The package overwrites files in appDataPath, so reading afterwards could
             // return the packaged data instead.
-            if (File.Exists(appDataPath + "\\DADiags") && !forceOverwrite)
+            if (File.Exists(Path.Combine(appDataPath, "DADiags")) && !forceOverwrite)
             {
                 foundOriginalDB = true;
                 LogOut.Normal(500000 + RtnCDnaDir.Code, string.Format("Reading Dynamic Tables...", null));
@@ -232,10 +232,10 @@ namespace IXVEVO.Vision.Dirctr.DNA
                 LogOut.Normal(500000 + RtnCDnaDir.Code, string.Format("Forcing an Overwrite.", null));
                 // With forceOverwrite the old file is deleted and no rows are kept, so
                 // foundOriginalDB stays false and nothing is written back.
-                if (File.Exists(appDataPath + "\\DADiags"))
+                if (File.Exists(Path.Combine(appDataPath, "DADiags")))
                 {
                     LogOut.Normal(500000 + RtnCDnaDir.Code, string.Format("DB exists, Deleting and moving to extracting the new one.", null));
-                    File.Delete(appDataPath + "\\DADiags");
+                    File.Delete(Path.Combine(appDataPath, "DADiags"));
                 }
             }
             else
@@ -247,8 +247,8 @@ namespace IXVEVO.Vision.Dirctr.DNA
             // extract the DADiags file from the new package. If everything checks out, we'll put it in place later.
             ExtractPackageFiles("dddwupkg.zip");
             // check the storage and archive paths and create them if they don't exist.
-            storagePath = appDataPath + storageSubPath;
-            archivePath = appDataPath + archiveSubPath;
+            storagePath = Path.Combine(appDataPath, storageSubPath);
+            archivePath = Path.Combine(appDataPath, archiveSubPath);
             if (!Directory.Exists(appDataPath))
             {
                 LogOut.Dbg1(800000 + RtnCDnaDir.Code, "Missing " + appDataPath + " directory.  creating directory structure.");
@@ -270,9 +270,9 @@ namespace IXVEVO.Vision.Dirctr.DNA
                 }
             }
 
-            string oldArchivedDBPath = archivePath + "DADiags";
-            string oldDADiagsPath = appDataPath +@"\DADiags";
-            string newDADiagsPath = appDataPath + @"\NewDADiags";
+            string oldArchivedDBPath = Path.Combine(archivePath, "DADiags");
+            string oldDADiagsPath = Path.Combine(appDataPath, "DADiags");
+            string newDADiagsPath = Path.Combine(appDataPath, "NewDADiags");
             FileInfo newDB = new FileInfo(newDADiagsPath);
             //if there's already a DADiags file here, archive it.
             if (File.Exists(oldDADiagsPath))
@@ -406,7 +406,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
         private bool InsertDataintoDBDirectly(string query, Dictionary<string, object> parameters)
         { 
             LogOut.Dbg3(800000 + RtnCDnaDir.Code, "Entering InsertDataintoDBDirectly()");
-            string target = appDataPath + "\\DADiags";
+            string target = Path.Combine(appDataPath, "DADiags");
 
             // A new connection is opened and disposed for every row, with no transaction spanning
             // the rows.
@@ -443,7 +443,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
         {
             LogOut.Dbg3(800000 + RtnCDnaDir.Code, "Entering ExtractPackageFiles()");
             string outputPath = appDataPath;
-            string archivePath = appDataPath + "\\" + archiveFileName;
+            string archivePath = Path.Combine(appDataPath, archiveFileName);
 
             if (System.IO.File.Exists(archivePath))
             {

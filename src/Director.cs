@@ -461,7 +461,7 @@ namespace IXVEVO.Vision.Dirctr.DNA {
             LogOut.Dbg3(800000 + RtnCDnaDir.Code, "Entering SaveCustomerLogs()");
             bool success = false;
             string logFileName =  LogOut.GetLogFileName();
-            string NewLogFileName = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "\\VALNOREN.LOG";
+            string NewLogFileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "VALNOREN.LOG");
 
             try {
                 // Check if the file name actually exists if it does not then there is nothing to save off

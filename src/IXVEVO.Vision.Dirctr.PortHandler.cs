@@ -9,6 +9,7 @@ using Newtonsoft.Json.Linq;
 using IXVEVO.Vision.Dirctr.DNA;
 using IXVEVO.Vision.Models;
 using Newtonsoft.Json;
+using Formatting = IXVEVO.Vision.HW.SetupDI.Formatting;
 
 namespace IXVEVO.Vision.Dirctr.DNA
 {

@@ -1,0 +1,124 @@
+-- DADiags, the dock database: its schema and rows. The build turns this file into NewDADiags
+-- inside the update package dddwupkg.zip.
+CREATE TABLE Devices (DeviceID TEXT PRIMARY KEY COLLATE NOCASE, Name TEXT, Model TEXT);
+CREATE TABLE DeviceAttributes (DeviceID TEXT COLLATE NOCASE, AttributeName TEXT, AttributeValue TEXT, AttributeOrder INTEGER);
+CREATE TABLE DeviceConfigurations (DeviceID TEXT COLLATE NOCASE, ConfigurationSet INTEGER, DependentDeviceID TEXT, ConfigurationOrder INTEGER);
+CREATE TABLE Solutions (SolutionID INTEGER PRIMARY KEY, SolutionName TEXT, SolutionTypeID INTEGER);
+CREATE TABLE SolutionActions (SolutionID INTEGER, ActionOrder INTEGER, CommandName TEXT, CommandParameters TEXT);
+-- LocationID 0 lists a solution under Troubleshooting; 2 keeps a self-service template.
+CREATE TABLE DeviceSolutions (DeviceID TEXT COLLATE NOCASE, SolutionID INTEGER, LocationID INTEGER);
+CREATE TABLE SolutionExecutions (ExecutionID INTEGER PRIMARY KEY AUTOINCREMENT, ExecutionGUID TEXT UNIQUE, DeviceID TEXT,
+    DeviceInstanceID TEXT, SolutionID INTEGER, SolutionName TEXT, Outcome TEXT, StartTime TEXT, EndTime TEXT);
+
+INSERT INTO Devices VALUES
+    ('USB\VID_03F0&PID_0667', 'Hook', 'IXVEVO USB-C Dock G5'),
+    ('USB\VID_03F0&PID_046B', 'AdicoraA', 'IXVEVO Thunderbolt Dock A'),
+    ('USB\VID_03F0&PID_0A6B', 'AdicoraD', 'IXVEVO Thunderbolt Dock D'),
+    ('DISPLAY\HPN36D6', 'Monitor', 'IXVEVO E24 G5 Monitor'),
+    ('DISPLAY\HPN3465', 'Monitor', 'IXVEVO E27 G4 Monitor');
+
+INSERT INTO DeviceAttributes VALUES
+    ('USB\VID_03F0&PID_0667', 'Hubs', 'OOT_HUB30,PID_0820,PID_2820,PID_2807,PID_5807', 1),
+    ('USB\VID_03F0&PID_0667', 'BackLeftA', '2807:1:1,5807:1:1', 2),
+    ('USB\VID_03F0&PID_0667', 'BackRightA', '2807:2:2,5807:2:2', 3),
+    ('USB\VID_03F0&PID_0667', 'FrontC', '2820:1:1,0820:1:1', 4),
+    ('USB\VID_03F0&PID_0667', 'BackLeftC', '2820:4:4,0820:4:4', 5),
+    ('USB\VID_03F0&PID_0667', 'BackRightC', 'HUB30: 4:4', 6),
+    ('USB\VID_03F0&PID_0667', 'Side', '2820:2:2,0820:2:2', 7),
+    ('USB\VID_03F0&PID_0667', 'Ethernet', '0820:3:3', 8),
+    ('USB\VID_03F0&PID_046B', 'Hubs', 'OOT_HUB30,PID_0C6B,PID_0D6B,PID_0E6B,PID_096B,PID_086B,PID_066B,PID_076B', 1),
+    ('USB\VID_03F0&PID_046B', 'BackTopA', '0E6B:4:4,0D6B:4:4,076B:4:4', 2),
+    ('USB\VID_03F0&PID_046B', 'BackBottomA', '0E6B:3:3,086B:3:3', 3),
+    ('USB\VID_03F0&PID_046B', 'SideBackA', '0E6B:2:2,086B:2:2', 4),
+    ('USB\VID_03F0&PID_046B', 'SideFrontA', '0E6B:1:1,086B:1:1', 5),
+    ('USB\VID_03F0&PID_046B', 'FrontC', '0C6B:1:1,066B:1:1', 6),
+    ('USB\VID_03F0&PID_046B', 'Ethernet', 'HUB30:3:3', 7),
+    ('USB\VID_03F0&PID_0A6B', 'Hubs', 'OOT_HUB30,PID_0C6B,PID_0D6B,PID_0E6B,PID_096B,PID_086B,PID_066B,PID_076B', 1),
+    ('USB\VID_03F0&PID_0A6B', 'BackTopA', '0E6B:4:4,0D6B:4:4,076B:4:4', 2),
+    ('USB\VID_03F0&PID_0A6B', 'BackBottomA', '0E6B:3:3,086B:3:3', 3),
+    ('USB\VID_03F0&PID_0A6B', 'SideBackA', '0E6B:2:2,086B:2:2', 4),
+    ('USB\VID_03F0&PID_0A6B', 'SideFrontA', '0E6B:1:1,086B:1:1', 5),
+    ('USB\VID_03F0&PID_0A6B', 'FrontC', '0C6B:1:1,066B:1:1', 6),
+    ('USB\VID_03F0&PID_0A6B', 'Ethernet', 'HUB30:3:3', 7);
+
+INSERT INTO DeviceConfigurations VALUES
+    ('USB\VID_03F0&PID_0667', 1, 'USB\VID_2109&PID_0820', 1),
+    ('USB\VID_03F0&PID_0667', 1, 'PCI\VEN_8086&DEV_15EF&SUBSYS_0467103C&REV_06', 2),
+    ('USB\VID_03F0&PID_0667', 1, 'USB\VID_0424&PID_5807', 3),
+    ('USB\VID_03F0&PID_0667', 1, 'HID\VID_03F0&PID_0567&MI_03&COL05', 4),
+    ('USB\VID_03F0&PID_0667', 1, 'HID\VID_03F0&PID_0667&MI_01', 5),
+    ('USB\VID_03F0&PID_0667', 1, 'PCI\VEN_8086&DEV_1575&SUBSYS_00008086&REV_02|PCI\VEN_8086&DEV_1577&SUBSYS_00008086&REV_02|PCI\VEN_8086&DEV_15BF&SUBSYS_00008086&REV_02|PCI\VEN_8086&DEV_15D2&SUBSYS_00008086&REV_02|PCI\VEN_8086&DEV_15D9&SUBSYS_00008086&REV_02|PCI\VEN_8086&DEV_15DC&SUBSYS_00008086&REV_02|PCI\VEN_8086&DEV_15DD&SUBSYS_00008086&REV_02|PCI\VEN_8086&DEV_15DE&SUBSYS_00008086&REV_02|PCI\VEN_8086&DEV_15E8&SUBSYS_00008086&REV_02|PCI\VEN_8086&DEV_15EB&SUBSYS_00008086&REV_02', 6),
+    ('USB\VID_03F0&PID_0667', 1, 'USB\VID_0424&PID_2807', 7),
+    ('USB\VID_03F0&PID_0667', 1, 'USB\VID_0BDA&PID_8153', 8),
+    ('USB\VID_03F0&PID_0667', 1, 'HID\VID_03F0&PID_0567&MI_03&COL01', 9),
+    ('USB\VID_03F0&PID_0667', 1, 'HID\VID_03F0&PID_0567&MI_03&COL03', 10),
+    ('USB\VID_03F0&PID_0667', 1, 'USB\VID_03F0&PID_0567', 11),
+    ('USB\VID_03F0&PID_0667', 1, 'HID\VID_03F0&PID_0567&MI_03&COL04', 12),
+    ('USB\VID_03F0&PID_0667', 1, 'HID\VID_03F0&PID_0567&MI_03&COL02', 13),
+    ('USB\VID_03F0&PID_0667', 1, 'USB\VID_03F0&PID_0567&MI_00', 14),
+    ('USB\VID_03F0&PID_0667', 1, 'USB\VID_03F0&PID_0567&MI_03', 15),
+    ('USB\VID_03F0&PID_0667', 1, 'USB\VID_03F0&PID_0269&MI_00', 16),
+    ('USB\VID_03F0&PID_0667', 1, 'HID\VID_03F0&PID_0269&MI_03&COL04', 17),
+    ('USB\VID_03F0&PID_0667', 1, 'HID\VID_03F0&PID_0269&MI_03&COL01', 18),
+    ('USB\VID_03F0&PID_0667', 1, 'HID\VID_03F0&PID_0269&MI_03&COL03', 19),
+    ('USB\VID_03F0&PID_0667', 1, 'USB\VID_03F0&PID_0269&MI_03', 20),
+    ('USB\VID_03F0&PID_0667', 1, 'USB\VID_03F0&PID_0269', 21),
+    ('USB\VID_03F0&PID_0667', 1, 'HID\VID_03F0&PID_0269&MI_03&COL02', 22),
+    ('USB\VID_03F0&PID_0667', 1, 'USB\VID_2109&PID_2820', 23),
+    ('USB\VID_03F0&PID_0667', 1, 'USB\VID_2109&PID_8888', 24),
+    ('USB\VID_03F0&PID_0667', 1, 'PCI\VEN_8086&DEV_15EC&SUBSYS_0467103C&REV_06', 25),
+    ('USB\VID_03F0&PID_0667', 1, 'USB\VID_03F0&PID_0667&MI_00', 26),
+    ('USB\VID_03F0&PID_046B', 1, 'USB\VID_03F0&PID_036B', 1),
+    ('USB\VID_03F0&PID_046B', 1, 'USB\VID_03F0&PID_056B', 2),
+    ('USB\VID_03F0&PID_046B', 1, 'USB\VID_03F0&PID_056B&MI_00', 3),
+    ('USB\VID_03F0&PID_046B', 1, 'USB\VID_03F0&PID_056B&MI_03', 4),
+    ('USB\VID_03F0&PID_046B', 1, 'HID\VID_03F0&PID_056B&MI_03&COL01', 5),
+    ('USB\VID_03F0&PID_046B', 1, 'HID\VID_03F0&PID_056B&MI_03&COL02', 6),
+    ('USB\VID_03F0&PID_046B', 1, 'HID\VID_03F0&PID_056B&MI_03&COL03', 7),
+    ('USB\VID_03F0&PID_046B', 1, 'HID\VID_03F0&PID_056B&MI_03&COL04', 8),
+    ('USB\VID_03F0&PID_046B', 1, 'USB\VID_03F0&PID_086B', 9),
+    ('USB\VID_03F0&PID_046B', 1, 'USB\VID_03F0&PID_046B&MI_00', 10),
+    ('USB\VID_03F0&PID_046B', 1, 'USB\VID_03F0&PID_046B&MI_01', 11),
+    ('USB\VID_03F0&PID_046B', 1, 'USB\VID_03F0&PID_046B&MI_02', 12),
+    ('USB\VID_03F0&PID_046B', 1, 'HID\VID_03F0&PID_046B&MI_02&COL01', 13),
+    ('USB\VID_03F0&PID_046B', 1, 'HID\VID_03F0&PID_046B&MI_02&COL02', 14),
+    ('USB\VID_03F0&PID_046B', 1, 'USB\VID_03F0&PID_066B', 15),
+    ('USB\VID_03F0&PID_046B', 1, 'USB\VID_03F0&PID_076B', 16),
+    ('USB\VID_03F0&PID_046B', 1, 'USB\VID_0BDA&PID_8153', 17),
+    ('USB\VID_03F0&PID_0A6B', 1, 'USB\VID_03F0&PID_096B', 1),
+    ('USB\VID_03F0&PID_0A6B', 1, 'USB\VID_03F0&PID_0E6B', 2),
+    ('USB\VID_03F0&PID_0A6B', 1, 'USB\VID_03F0&PID_0A6B&MI_00', 3),
+    ('USB\VID_03F0&PID_0A6B', 1, 'USB\VID_03F0&PID_0A6B&MI_01', 4),
+    ('USB\VID_03F0&PID_0A6B', 1, 'USB\VID_03F0&PID_0A6B&MI_02', 5),
+    ('USB\VID_03F0&PID_0A6B', 1, 'HID\VID_03F0&PID_0A6B&MI_02&COL01', 6),
+    ('USB\VID_03F0&PID_0A6B', 1, 'HID\VID_03F0&PID_0A6B&MI_02&COL02', 7),
+    ('USB\VID_03F0&PID_0A6B', 1, 'USB\VID_03F0&PID_0C6B', 8),
+    ('USB\VID_03F0&PID_0A6B', 1, 'USB\VID_03F0&PID_0D6B', 9),
+    ('USB\VID_03F0&PID_0A6B', 1, 'USB\VID_17E9&PID_601E', 10),
+    ('USB\VID_03F0&PID_0A6B', 1, 'USB\VID_17E9&PID_601E&MI_00', 11),
+    ('USB\VID_03F0&PID_0A6B', 1, 'USB\VID_0BDA&PID_8153', 12);
+
+INSERT INTO Solutions VALUES
+    (1001, 'Solution: Display Troubleshooting', 2),
+    (1002, 'Solution: Advisory c07636296', 2),
+    (1003, 'Solution: HealthCheck-Status', 2),
+    (1004, 'Solution: IXVEVO Dock Flash FW', 0),
+    (1005, 'Solution: Device Scan', 2);
+
+INSERT INTO SolutionActions VALUES
+    (1001, 1, 'SendNotification', '[{"Name":"710000"},{"Name":"SolutionWaitingUI","DataValue":"Info_Message_Display_Troubleshooting"},{"Name":"{\"UiDisplayData\":[{\"Label\":\"Info_OK\",\"Type\":\"button\",\"ActionName\":\"Response: Action_display_troubleshooting_OK\",\"DataValues\":{}}]}"}]'),
+    (1001, 2, 'HealthStatus', ''),
+    (1002, 1, 'SendNotification', '[{"Name":"710000"},{"Name":"SolutionWaitingUI","DataValue":"Info_Message_Customer_Advisory_c07636296"},{"Name":"{\"UiDisplayData\":[{\"Label\":\"Info_OK\",\"Type\":\"button\",\"ActionName\":\"Response: Action_Customer_Advisory_c07636296_OK\",\"DataValues\":{}}]}"}]'),
+    (1003, 1, 'HealthStatus', ''),
+    (1004, 1, 'FlashFirmware', '[{"Name":"HookDockFW.bin"}]'),
+    (1004, 2, 'GetDeviceProperties', '');
+
+INSERT INTO DeviceSolutions VALUES
+    ('USB\VID_03F0&PID_0667', 1003, 0),
+    ('USB\VID_03F0&PID_046B', 1003, 0),
+    ('USB\VID_03F0&PID_0A6B', 1003, 0),
+    ('USB\VID_03F0&PID_0667', 1004, 0),
+    ('DISPLAY\HPN36D6', 1003, 0),
+    ('DISPLAY\HPN36D6', 1001, 2),
+    ('DISPLAY\HPN3465', 1002, 2),
+    ('empty', 1005, 0);

@@ -1,0 +1,59 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace IXVEVO.Vision.HW
+{
+    /// <summary>
+    /// The plain device list.
+    /// </summary>
+    public class DeviceList : IDeviceList
+    {
+        private readonly List<IListDevice> devices = new List<IListDevice>();
+
+        public int Count
+        {
+            get { return devices.Count; }
+        }
+
+        public IListDevice this[int index]
+        {
+            get { return devices[index]; }
+        }
+
+        public void Add(IListDevice device)
+        {
+            devices.Add(device);
+        }
+
+        public void Clear()
+        {
+            devices.Clear();
+        }
+
+        public int FindIndexByDeviceInstanceID(string deviceInstanceID)
+        {
+            return devices.FindIndex(d => string.Equals(d.DeviceInstanceID, deviceInstanceID, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public int FindFirstIndexByDeviceID(string deviceID)
+        {
+            return devices.FindIndex(d => string.Equals(d.DeviceID, deviceID, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public int FindFirstIndexByFullDeviceID(string pnpDeviceID)
+        {
+            return devices.FindIndex(d => string.Equals(d.PNPDeviceID, pnpDeviceID, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public IEnumerator<IListDevice> GetEnumerator()
+        {
+            return devices.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+    }
+}

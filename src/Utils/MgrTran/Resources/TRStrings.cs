@@ -1,0 +1,10 @@
+namespace IXVEVO.Vision.Utils.MgrTran.Resources
+{
+    /// <summary>
+    /// Message IDs of TRStrings.resx that the code names directly.
+    /// </summary>
+    public static class TRStrings
+    {
+        public const string Info_Solutions_Added_Device = "Info_Solutions_Added_Device";
+    }
+}
