@@ -190,7 +190,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
             string storagePath;
             string archivePath;
 
-            ResultItem = LogOut.Notify(700000 + RtnCDnaDir.Code, string.Format("Starting UpdateDB process...",null));
+            ResultItem = LogOut.Notify(700000 + RtnCDnaDir.Code, "Starting UpdateDB process...");
             
 
             #region Backup dynamic DB info, if existing DADiags file.
@@ -200,7 +200,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
             if (File.Exists(Path.Combine(appDataPath, "DADiags")) && !forceOverwrite)
             {
                 foundOriginalDB = true;
-                LogOut.Normal(500000 + RtnCDnaDir.Code, string.Format("Reading Dynamic Tables...", null));
+                LogOut.Normal(500000 + RtnCDnaDir.Code, "Reading Dynamic Tables...");
 
                 // The DynamicTables setting holds "table,column" pairs separated by ';', for
                 // example "A,Id;B,Key". A missing setting throws here, and so does an entry
@@ -229,12 +229,12 @@ namespace IXVEVO.Vision.Dirctr.DNA
             // for debuggin purposes, force the update, overwrite the existing DB and go with the one in the new package.
             else if (forceOverwrite)
             {
-                LogOut.Normal(500000 + RtnCDnaDir.Code, string.Format("Forcing an Overwrite.", null));
+                LogOut.Normal(500000 + RtnCDnaDir.Code, "Forcing an Overwrite.");
                 // With forceOverwrite the old file is deleted and no rows are kept, so
                 // foundOriginalDB stays false and nothing is written back.
                 if (File.Exists(Path.Combine(appDataPath, "DADiags")))
                 {
-                    LogOut.Normal(500000 + RtnCDnaDir.Code, string.Format("DB exists, Deleting and moving to extracting the new one.", null));
+                    LogOut.Normal(500000 + RtnCDnaDir.Code, "DB exists, Deleting and moving to extracting the new one.");
                     File.Delete(Path.Combine(appDataPath, "DADiags"));
                 }
             }

@@ -104,7 +104,7 @@ namespace WindowsStandIn
                     return false;
                 }
                 change(node);
-                File.WriteAllText(TreeFile(), JsonConvert.SerializeObject(tree, Formatting.Indented));
+                File.WriteAllText(TreeFile(), JsonConvert.SerializeObject(tree, Formatting.Indented, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }));
                 return true;
             }
         }

@@ -5,11 +5,15 @@ namespace IXVEVO.Vision.Models
     /// </summary>
     public class MessageNotify
     {
+        /// <summary>
+        /// A message without buttons.
+        /// </summary>
         public MessageNotify()
         {
+            DisplayData = new UIDisplayData();
         }
 
-        public MessageNotify(string notificationType, string messageID, string displayMessage)
+        public MessageNotify(string notificationType, string messageID, string displayMessage) : this()
         {
             NotificationType = notificationType;
             MessageID = messageID;
