@@ -21,7 +21,18 @@ namespace UIDDDW
                 string name = eventName;
                 connection.On<string>(name, item => Console.WriteLine("UI {0}: {1}", name, item));
             }
-            connection.StartAsync().Wait();
+            // VALNOREN may still be starting its web host.
+            for (int attempt = 1; connection.State != HubConnectionState.Connected; attempt++)
+            {
+                try
+                {
+                    connection.StartAsync().Wait();
+                }
+                catch (AggregateException) when (attempt < 50)
+                {
+                    System.Threading.Thread.Sleep(200);
+                }
+            }
 
             string line;
             while ((line = Console.ReadLine()) != null)
