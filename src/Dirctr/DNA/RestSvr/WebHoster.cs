@@ -1,4 +1,6 @@
 using System;
+using System.Threading;
+using System.Threading.Tasks;
 using IXVEVO.Vision.Dirctr.DNA.RestSvr.Interfaces;
 using IXVEVO.Vision.Models.DNA;
 using IXVEVO.Vision.Utils.Logging;
@@ -7,6 +9,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using ILogger = IXVEVO.Vision.Utils.Logging.ILogger;
@@ -62,6 +65,8 @@ namespace IXVEVO.Vision.Dirctr.DNA.RestSvr
             builder.WebHost.UseUrls(ConfigManager.GetAppSettings("WebHostUrl"));
             builder.Services.AddSignalR();
             builder.Services.AddSingleton(this);
+            // The console host owns Ctrl+C and the end of the process, not the web host.
+            builder.Services.AddSingleton<IHostLifetime, ProcessLifetime>();
             webApp = builder.Build();
             webApp.MapHub<DirectorHub>("/director");
             hubContext = webApp.Services.GetRequiredService<IHubContext<DirectorHub>>();
@@ -116,6 +121,22 @@ namespace IXVEVO.Vision.Dirctr.DNA.RestSvr
         public void OnDirectorPercentageUpdate(object sender, LoggerEventArgs e)
         {
             Send("PercentageUpdate", e);
+        }
+
+        /// <summary>
+        /// Leaves the process's signals and its end to the program.
+        /// </summary>
+        private class ProcessLifetime : IHostLifetime
+        {
+            public Task WaitForStartAsync(CancellationToken cancellationToken)
+            {
+                return Task.CompletedTask;
+            }
+
+            public Task StopAsync(CancellationToken cancellationToken)
+            {
+                return Task.CompletedTask;
+            }
         }
 
         private void Send(string eventName, LoggerEventArgs e)
