@@ -2,11 +2,17 @@
 // the administrator role is held when the process is privileged.
 namespace System.Security.Principal
 {
+    /// <summary>
+    /// The built-in roles that the code asks for.
+    /// </summary>
     internal enum WindowsBuiltInRole
     {
         Administrator = 544
     }
 
+    /// <summary>
+    /// The identity of the process's user.
+    /// </summary>
     internal class WindowsIdentity
     {
         public static WindowsIdentity GetCurrent()
@@ -15,6 +21,9 @@ namespace System.Security.Principal
         }
     }
 
+    /// <summary>
+    /// The roles of an identity.
+    /// </summary>
     internal class WindowsPrincipal
     {
         public WindowsPrincipal(WindowsIdentity identity)

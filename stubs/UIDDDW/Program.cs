@@ -10,8 +10,14 @@ using Microsoft.AspNetCore.SignalR.Client;
 
 namespace UIDDDW
 {
+    /// <summary>
+    /// The front end's console.
+    /// </summary>
     public static class Program
     {
+        /// <summary>
+        /// Sends each line of the input as a request and prints what comes back.
+        /// </summary>
         public static int Main(string[] args)
         {
             string url = args.Length > 0 ? args[0] : ReadHostUrl();

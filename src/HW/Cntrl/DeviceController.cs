@@ -33,11 +33,11 @@ namespace IXVEVO.Vision.HW.Cntrl
         public PropertyItemList GetDeviceProperties(string pnpDeviceID)
         {
             LogOut.Dbg3(800000, "Entering GetDeviceProperties()");
-            foreach (PropertyItemList device in GetPresentDevices())
+            foreach (DeviceNode node in DeviceManager.GetDevices())
             {
-                if (string.Equals((string)device.GetValueByName("PNPDeviceID"), pnpDeviceID, System.StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(node.InstanceID, pnpDeviceID, System.StringComparison.OrdinalIgnoreCase))
                 {
-                    return device;
+                    return ToProperties(node);
                 }
             }
             return new PropertyItemList();

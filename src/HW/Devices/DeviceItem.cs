@@ -173,7 +173,7 @@ namespace IXVEVO.Vision.HW.Devices
         /// <summary>
         /// Takes the device manager's current properties, when it knows the device.
         /// </summary>
-        public void Refresh()
+        protected void Refresh()
         {
             foreach (PropertyItem property in CurrentController.GetDeviceProperties(PNPDeviceID))
             {
@@ -181,7 +181,7 @@ namespace IXVEVO.Vision.HW.Devices
             }
         }
 
-        public DeviceDataModel ToDataModel()
+        private DeviceDataModel ToDataModel()
         {
             DeviceDataModel model = new DeviceDataModel
             {

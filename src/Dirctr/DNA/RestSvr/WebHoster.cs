@@ -14,16 +14,6 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using ILogger = IXVEVO.Vision.Utils.Logging.ILogger;
 
-namespace IXVEVO.Vision.Dirctr.DNA.RestSvr.Interfaces
-{
-    /// <summary>
-    /// The service that a web host serves.
-    /// </summary>
-    public interface IWebHosterSrv
-    {
-    }
-}
-
 namespace IXVEVO.Vision.Dirctr.DNA.RestSvr
 {
     /// <summary>

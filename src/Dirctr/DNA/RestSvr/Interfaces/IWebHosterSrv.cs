@@ -1,0 +1,9 @@
+namespace IXVEVO.Vision.Dirctr.DNA.RestSvr.Interfaces
+{
+    /// <summary>
+    /// The service that a web host serves.
+    /// </summary>
+    public interface IWebHosterSrv
+    {
+    }
+}
