@@ -9,8 +9,14 @@ namespace IXVEVO.Vision.HW
     /// </summary>
     public interface IListDevice
     {
+        /// <summary>
+        /// The device ID, such as "USB\VID_2109&amp;PID_0820".
+        /// </summary>
         string DeviceID { get; }
 
+        /// <summary>
+        /// The rest of the instance path after the device ID.
+        /// </summary>
         string DeviceInstanceID { get; set; }
 
         /// <summary>
@@ -18,10 +24,19 @@ namespace IXVEVO.Vision.HW
         /// </summary>
         string PNPDeviceID { get; }
 
+        /// <summary>
+        /// The device manager's name of the device.
+        /// </summary>
         string Name { get; }
 
+        /// <summary>
+        /// The device type the director sorts by, such as "Dock" or "HIDMouse".
+        /// </summary>
         string Type { get; }
 
+        /// <summary>
+        /// The dock port the device is in, empty for none.
+        /// </summary>
         string PortID { get; set; }
 
         /// <summary>
@@ -30,8 +45,14 @@ namespace IXVEVO.Vision.HW
         /// </summary>
         string ParentHubIndex { get; set; }
 
+        /// <summary>
+        /// The connection ID ("hub:n:n") that port mapping built for the device.
+        /// </summary>
         string ConnectionPort { get; set; }
 
+        /// <summary>
+        /// The addresses from the root to the device, joined by ':'.
+        /// </summary>
         string UsbPath { get; }
 
         /// <summary>
@@ -39,14 +60,29 @@ namespace IXVEVO.Vision.HW
         /// </summary>
         string[] ParentIDList { get; }
 
+        /// <summary>
+        /// The sub-device IDs of a dock's configuration that the scan found, empty where none was found.
+        /// </summary>
         string[] SubDeviceIdCollection { get; }
 
+        /// <summary>
+        /// The ports of a dock.
+        /// </summary>
         IList<PortItem> PortList { get; }
 
+        /// <summary>
+        /// Index of the port with that name in PortList, -1 for none.
+        /// </summary>
         int FindIndexOfPortByName(string portName);
 
+        /// <summary>
+        /// Raises Result with the device as the UI renders it.
+        /// </summary>
         void SendResultOut(LogItem resultItem);
 
+        /// <summary>
+        /// Runs the named action with its parameters; false when it fails.
+        /// </summary>
         bool RunAction(string actionName, params string[] parameters);
     }
 
@@ -56,18 +92,39 @@ namespace IXVEVO.Vision.HW
     /// </summary>
     public interface IDeviceList : IEnumerable<IListDevice>
     {
+        /// <summary>
+        /// Number of devices.
+        /// </summary>
         int Count { get; }
 
+        /// <summary>
+        /// The device at index.
+        /// </summary>
         IListDevice this[int index] { get; }
 
+        /// <summary>
+        /// Adds a device at the end.
+        /// </summary>
         void Add(IListDevice device);
 
+        /// <summary>
+        /// Removes every device.
+        /// </summary>
         void Clear();
 
+        /// <summary>
+        /// Index of the device with that instance ID.
+        /// </summary>
         int FindIndexByDeviceInstanceID(string deviceInstanceID);
 
+        /// <summary>
+        /// Index of the first device with that device ID.
+        /// </summary>
         int FindFirstIndexByDeviceID(string deviceID);
 
+        /// <summary>
+        /// Index of the first device with that full instance path.
+        /// </summary>
         int FindFirstIndexByFullDeviceID(string pnpDeviceID);
     }
 }

@@ -13,6 +13,9 @@ namespace IXVEVO.Vision.MgrInf
         private static readonly string[] Operators = { ">=", "<=", "<>", "!=", "=", ">", "<" };
         private readonly IDataBaseProvider provider;
 
+        /// <summary>
+        /// A manager of the provider's database.
+        /// </summary>
         public DataManager(IDataBaseProvider provider)
         {
             this.provider = provider;

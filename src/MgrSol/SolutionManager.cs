@@ -35,6 +35,9 @@ namespace IXVEVO.Vision.MgrSol
         private ILogger LogOut = new LoggerEngine("IXVEVO.Vision.MgrSol.SolutionManager");
         private readonly List<SolutionRun> waitingRuns = new List<SolutionRun>();
 
+        /// <summary>
+        /// Raises the solutions' notifications, "SolutionComplete" among them, and errors.
+        /// </summary>
         public LoggerEventSvc EventSender
         {
             get { return LogOut.EventSender; }

@@ -13,6 +13,9 @@ namespace IXVEVO.Vision.Models
             DisplayData = new UIDisplayData();
         }
 
+        /// <summary>
+        /// A message of a kind with its ID and text, without buttons.
+        /// </summary>
         public MessageNotify(string notificationType, string messageID, string displayMessage) : this()
         {
             NotificationType = notificationType;
@@ -20,6 +23,9 @@ namespace IXVEVO.Vision.Models
             DisplayMessage = displayMessage;
         }
 
+        /// <summary>
+        /// A message about a device, with its controls.
+        /// </summary>
         public MessageNotify(string notificationType, string messageID, string displayMessage, string instanceID, UIDisplayData displayData)
             : this(notificationType, messageID, displayMessage)
         {
@@ -32,8 +38,14 @@ namespace IXVEVO.Vision.Models
         /// </summary>
         public string NotificationType { get; set; }
 
+        /// <summary>
+        /// The ID of the message's text.
+        /// </summary>
         public string MessageID { get; set; }
 
+        /// <summary>
+        /// The text shown.
+        /// </summary>
         public string DisplayMessage { get; set; }
 
         /// <summary>
@@ -41,6 +53,9 @@ namespace IXVEVO.Vision.Models
         /// </summary>
         public string InstanceID { get; set; }
 
+        /// <summary>
+        /// The controls shown.
+        /// </summary>
         public UIDisplayData DisplayData { get; set; }
     }
 
@@ -49,11 +64,17 @@ namespace IXVEVO.Vision.Models
     /// </summary>
     public class UIDisplayData
     {
+        /// <summary>
+        /// No controls.
+        /// </summary>
         public UIDisplayData()
         {
             UiDisplayData = new System.Collections.Generic.List<DisplayData>();
         }
 
+        /// <summary>
+        /// The controls in order.
+        /// </summary>
         public System.Collections.Generic.IList<DisplayData> UiDisplayData { get; set; }
     }
 
@@ -62,10 +83,19 @@ namespace IXVEVO.Vision.Models
     /// </summary>
     public class DisplayData
     {
+        /// <summary>
+        /// The action the control answers with.
+        /// </summary>
         public string ActionName { get; set; }
 
+        /// <summary>
+        /// The control's label.
+        /// </summary>
         public string Label { get; set; }
 
+        /// <summary>
+        /// The kind of control, such as "button".
+        /// </summary>
         public string Type { get; set; }
     }
 }

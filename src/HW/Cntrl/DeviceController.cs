@@ -43,12 +43,18 @@ namespace IXVEVO.Vision.HW.Cntrl
             return new PropertyItemList();
         }
 
+        /// <summary>
+        /// Enables or disables the device; false when the device manager does not know it.
+        /// </summary>
         public bool SetDeviceEnabled(string pnpDeviceID, bool enabled)
         {
             LogOut.Dbg3(800000, "Entering SetDeviceEnabled()");
             return DeviceManager.SetEnabled(pnpDeviceID, enabled);
         }
 
+        /// <summary>
+        /// Flashes the device with the image; false when the image or the device is missing.
+        /// </summary>
         public bool FlashFirmware(string pnpDeviceID, string imagePath)
         {
             LogOut.Dbg3(800000, "Entering FlashFirmware()");

@@ -15,12 +15,24 @@ namespace IXVEVO.Vision.HW.Detect
     /// </summary>
     public interface IDetectionProvider
     {
+        /// <summary>
+        /// Raises the scan's progress and notifications.
+        /// </summary>
         LoggerEventSvc EventSender { get; }
 
+        /// <summary>
+        /// Scans the present devices and types them; progress runs from the offset over the range.
+        /// </summary>
         IDeviceList ScanDevicesAndAssignTypes(double percentageOffset, double updateRange);
 
+        /// <summary>
+        /// Takes the current properties of each device of the list.
+        /// </summary>
         IDeviceList UpdateCIMDataFromPNPEntity(IDeviceList inComingList);
 
+        /// <summary>
+        /// The USB path of a device of the list.
+        /// </summary>
         string GetUSBAddressPath(IDeviceItem inComing, IDeviceList inComingList);
     }
 
@@ -54,6 +66,7 @@ namespace IXVEVO.Vision.HW.Detect
         private ILogger LogOut = new LoggerEngine("IXVEVO.Vision.HW.Detect.DetectionProvider");
         private DeviceController controller = new DeviceController();
 
+        /// <inheritdoc/>
         public LoggerEventSvc EventSender
         {
             get { return LogOut.EventSender; }

@@ -18,6 +18,9 @@ namespace IXVEVO.Vision.HW.Devices
     {
         protected ILogger LogOut;
 
+        /// <summary>
+        /// A device with empty IDs, its own event sender and a controller.
+        /// </summary>
         public DeviceItem()
         {
             LogOut = new LoggerEngine(GetType().FullName);
@@ -26,38 +29,55 @@ namespace IXVEVO.Vision.HW.Devices
             ResultItem = new LogItem();
         }
 
+        /// <inheritdoc/>
         public string DeviceID { get; set; } = string.Empty;
 
+        /// <inheritdoc/>
         public string DeviceInstanceID { get; set; } = string.Empty;
 
+        /// <inheritdoc/>
         public string PNPDeviceID { get; set; } = string.Empty;
 
+        /// <inheritdoc/>
         public string Name { get; set; } = string.Empty;
 
+        /// <inheritdoc/>
         public string Type { get; set; } = string.Empty;
 
+        /// <inheritdoc/>
         public string PortID { get; set; } = string.Empty;
 
+        /// <inheritdoc/>
         public string ParentHubIndex { get; set; } = string.Empty;
 
+        /// <inheritdoc/>
         public string ConnectionPort { get; set; } = string.Empty;
 
+        /// <inheritdoc/>
         public string UsbPath { get; set; } = string.Empty;
 
+        /// <inheritdoc/>
         public string[] ParentIDList { get; set; } = new string[0];
 
+        /// <inheritdoc/>
         public string[] SubDeviceIdCollection { get; set; } = new string[0];
 
+        /// <inheritdoc/>
         public IList<PortItem> PortList { get; set; } = new List<PortItem>();
 
+        /// <inheritdoc/>
         public string SubItemOf { get; set; } = string.Empty;
 
+        /// <inheritdoc/>
         public string PNPClass { get; set; } = string.Empty;
 
+        /// <inheritdoc/>
         public LoggerEventSvc LogEventSender { get; set; }
 
+        /// <inheritdoc/>
         public PropertyItemList DeviceProperties { get; private set; } = new PropertyItemList();
 
+        /// <inheritdoc/>
         public DeviceController CurrentController { get; private set; }
 
         /// <summary>
@@ -65,22 +85,26 @@ namespace IXVEVO.Vision.HW.Devices
         /// </summary>
         public LogItem ResultItem { get; set; }
 
+        /// <inheritdoc/>
         public string Status
         {
             get { return Convert.ToString(GetProperty("Status")) ?? string.Empty; }
             set { SetProperty("Status", value, "string"); }
         }
 
+        /// <inheritdoc/>
         public object GetProperty(string name)
         {
             return DeviceProperties.GetValueByName(name);
         }
 
+        /// <inheritdoc/>
         public void SetProperty(string name, object value, string type)
         {
             DeviceProperties.UpdateOrAdd(new PropertyItem(name, value, type));
         }
 
+        /// <inheritdoc/>
         public int FindIndexOfPortByName(string portName)
         {
             int index = 0;
@@ -91,6 +115,7 @@ namespace IXVEVO.Vision.HW.Devices
             return index < PortList.Count ? index : -1;
         }
 
+        /// <inheritdoc/>
         public virtual void Copy(IDeviceItem source)
         {
             DeviceID = source.DeviceID;

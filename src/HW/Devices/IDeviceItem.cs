@@ -9,14 +9,29 @@ namespace IXVEVO.Vision.HW.Devices
     /// </summary>
     public interface IDeviceItem : IListDevice
     {
+        /// <summary>
+        /// The device ID.
+        /// </summary>
         new string DeviceID { get; set; }
 
+        /// <summary>
+        /// The device's name.
+        /// </summary>
         new string Name { get; set; }
 
+        /// <summary>
+        /// The device type.
+        /// </summary>
         new string Type { get; set; }
 
+        /// <summary>
+        /// The addresses from the root to the device.
+        /// </summary>
         new string UsbPath { get; set; }
 
+        /// <summary>
+        /// The device's health, "OK" when healthy.
+        /// </summary>
         string Status { get; set; }
 
         /// <summary>
@@ -34,12 +49,24 @@ namespace IXVEVO.Vision.HW.Devices
         /// </summary>
         LoggerEventSvc LogEventSender { get; set; }
 
+        /// <summary>
+        /// The device's properties by name.
+        /// </summary>
         PropertyItemList DeviceProperties { get; }
 
+        /// <summary>
+        /// Reaches the device manager for the device.
+        /// </summary>
         DeviceController CurrentController { get; }
 
+        /// <summary>
+        /// The value of the named property, null for none.
+        /// </summary>
         object GetProperty(string name);
 
+        /// <summary>
+        /// Sets the named property.
+        /// </summary>
         void SetProperty(string name, object value, string type);
 
         /// <summary>

@@ -8,10 +8,16 @@ namespace IXVEVO.Vision.HW.PCim
     /// </summary>
     public class PropertyItem
     {
+        /// <summary>
+        /// An empty property.
+        /// </summary>
         public PropertyItem()
         {
         }
 
+        /// <summary>
+        /// A property with its name, value and type name.
+        /// </summary>
         public PropertyItem(string name, object value, string type)
         {
             Name = name;
@@ -19,10 +25,19 @@ namespace IXVEVO.Vision.HW.PCim
             Type = type;
         }
 
+        /// <summary>
+        /// The property's name.
+        /// </summary>
         public string Name { get; set; }
 
+        /// <summary>
+        /// The property's value.
+        /// </summary>
         public object Value { get; set; }
 
+        /// <summary>
+        /// The type name of the value.
+        /// </summary>
         public string Type { get; set; }
     }
 
@@ -31,10 +46,16 @@ namespace IXVEVO.Vision.HW.PCim
     /// </summary>
     public class PropertyItemList : List<PropertyItem>
     {
+        /// <summary>
+        /// An empty list.
+        /// </summary>
         public PropertyItemList()
         {
         }
 
+        /// <summary>
+        /// A list of the given properties.
+        /// </summary>
         public PropertyItemList(IEnumerable<PropertyItem> items) : base(items)
         {
         }

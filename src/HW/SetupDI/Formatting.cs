@@ -8,6 +8,9 @@ namespace IXVEVO.Vision.HW.SetupDI
     /// </summary>
     public static class Formatting
     {
+        /// <summary>
+        /// A list of the items.
+        /// </summary>
         public static IList<string> ConvertStringArrayToIList(string[] items)
         {
             return new List<string>(items);

@@ -18,8 +18,14 @@ namespace IXVEVO.Vision.MgrInf.DBCom
     /// </summary>
     public static class DBUtility
     {
+        /// <summary>
+        /// The provider set last.
+        /// </summary>
         public static IDataBaseProvider DBProvider { get; private set; }
 
+        /// <summary>
+        /// Sets the provider.
+        /// </summary>
         public static void SetDBProvider(IDataBaseProvider provider)
         {
             DBProvider = provider;

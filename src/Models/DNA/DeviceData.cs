@@ -6,8 +6,14 @@ namespace IXVEVO.Vision.Models.DNA
     /// </summary>
     public class DeviceConfiguration
     {
+        /// <summary>
+        /// The device ID.
+        /// </summary>
         public string DeviceID { get; set; }
 
+        /// <summary>
+        /// The sub-device ID, or alternatives joined by '|'.
+        /// </summary>
         public string DependentDeviceID { get; set; }
     }
 
@@ -16,10 +22,19 @@ namespace IXVEVO.Vision.Models.DNA
     /// </summary>
     public class DeviceAttribute
     {
+        /// <summary>
+        /// The device ID.
+        /// </summary>
         public string DeviceID { get; set; }
 
+        /// <summary>
+        /// The name.
+        /// </summary>
         public string Name { get; set; }
 
+        /// <summary>
+        /// The value.
+        /// </summary>
         public string Value { get; set; }
     }
 
@@ -28,10 +43,19 @@ namespace IXVEVO.Vision.Models.DNA
     /// </summary>
     public class DeviceBasicInfo
     {
+        /// <summary>
+        /// The device ID.
+        /// </summary>
         public string DeviceID { get; set; }
 
+        /// <summary>
+        /// The name.
+        /// </summary>
         public string Name { get; set; }
 
+        /// <summary>
+        /// The model.
+        /// </summary>
         public string Model { get; set; }
     }
 }

@@ -5,10 +5,19 @@ namespace IXVEVO.Vision.Models.DNA
     /// </summary>
     public class JsonRequest
     {
+        /// <summary>
+        /// The action, such as "initialize" or "Solution: HealthCheck-Status".
+        /// </summary>
         public string Action { get; set; }
 
+        /// <summary>
+        /// The instance ID of the device.
+        /// </summary>
         public string InstanceID { get; set; }
 
+        /// <summary>
+        /// Parameters of the action.
+        /// </summary>
         public string Parameters { get; set; }
     }
 }

@@ -26,26 +26,31 @@ namespace IXVEVO.Vision.Utils.Logging
         /// </summary>
         public LoggerEventSvc EventSender { get; }
 
+        /// <inheritdoc/>
         public void Dbg1(int code, string message, double percent = 0)
         {
             Write(LogSeverity.DbgLvl1, code, message, null, null, percent);
         }
 
+        /// <inheritdoc/>
         public void Dbg2(int code, string message, double percent = 0)
         {
             Write(LogSeverity.DbgLvl2, code, message, null, null, percent);
         }
 
+        /// <inheritdoc/>
         public void Dbg3(int code, string message, double percent = 0)
         {
             Write(LogSeverity.DbgLvl3, code, message, null, null, percent);
         }
 
+        /// <inheritdoc/>
         public void Test1(int code, string message, double percent = 0)
         {
             Write(LogSeverity.Test1, code, message, null, null, percent);
         }
 
+        /// <inheritdoc/>
         public LogItem Normal(int code, string message, object data = null, Type dataType = null, double percent = 0)
         {
             LogItem item = Write(LogSeverity.LvlNormal, code, message, data, dataType, percent);
@@ -53,6 +58,7 @@ namespace IXVEVO.Vision.Utils.Logging
             return item;
         }
 
+        /// <inheritdoc/>
         public LogItem Notify(int code, string message, object data = null, Type dataType = null, double percent = 0)
         {
             LogItem item = Write(LogSeverity.LvlUserNotify, code, message, data, dataType, percent);
@@ -60,6 +66,7 @@ namespace IXVEVO.Vision.Utils.Logging
             return item;
         }
 
+        /// <inheritdoc/>
         public LogItem Warn(int code, string message, object data = null, Type dataType = null, double percent = 0)
         {
             LogItem item = Write(LogSeverity.LvlWarn, code, message, data, dataType, percent);
@@ -67,6 +74,7 @@ namespace IXVEVO.Vision.Utils.Logging
             return item;
         }
 
+        /// <inheritdoc/>
         public LogItem Error(int code, string message, object data = null, Type dataType = null, double percent = 0)
         {
             LogItem item = Write(LogSeverity.LvlError, code, message, data, dataType, percent);
@@ -74,6 +82,7 @@ namespace IXVEVO.Vision.Utils.Logging
             return item;
         }
 
+        /// <inheritdoc/>
         public LogItem Critical(int code, string message, object data = null, Type dataType = null, double percent = 0)
         {
             LogItem item = Write(LogSeverity.LvlCritical, code, message, data, dataType, percent);
@@ -81,6 +90,7 @@ namespace IXVEVO.Vision.Utils.Logging
             return item;
         }
 
+        /// <inheritdoc/>
         public LogItem SetUpdatePercentage(double value, double total, double range, double offset = 0)
         {
             double percent = offset + value / total * range;
@@ -106,6 +116,7 @@ namespace IXVEVO.Vision.Utils.Logging
             return LogSeverity.LvlNormal;
         }
 
+        /// <inheritdoc/>
         public string GetLogFileName()
         {
             return Path.Combine(GetWorkingDirectory(), LOG_FILE_NAME);

@@ -56,6 +56,9 @@ namespace IXVEVO.Vision.Dirctr.DNA.DBHndl
                 .FirstOrDefault();
         }
 
+        /// <summary>
+        /// The IDs of every device DADiags knows.
+        /// </summary>
         public IList<string> GetAllDeviceIDsFromDB()
         {
             LogOut.Dbg3(800000 + RtnCDnaDir.Code, "Entering GetAllDeviceIDsFromDB()");

@@ -23,6 +23,9 @@ namespace IXVEVO.Vision.Dirctr.DNA.RestSvr
     {
         private readonly WebHoster host;
 
+        /// <summary>
+        /// A hub of the web host.
+        /// </summary>
         public DirectorHub(WebHoster host)
         {
             this.host = host;
@@ -48,6 +51,9 @@ namespace IXVEVO.Vision.Dirctr.DNA.RestSvr
         private readonly WebApplication webApp;
         private readonly IHubContext<DirectorHub> hubContext;
 
+        /// <summary>
+        /// Builds the web host; RunAsync starts it.
+        /// </summary>
         public WebHoster(IWebHosterSrv service)
         {
             WebApplicationBuilder builder = WebApplication.CreateBuilder();
@@ -83,31 +89,49 @@ namespace IXVEVO.Vision.Dirctr.DNA.RestSvr
             }
         }
 
+        /// <summary>
+        /// Sends a Result to the clients.
+        /// </summary>
         public void OnDirectorResult(object sender, LoggerEventArgs e)
         {
             Send("Result", e);
         }
 
+        /// <summary>
+        /// Sends a Notify to the clients.
+        /// </summary>
         public void OnDirectorNotify(object sender, LoggerEventArgs e)
         {
             Send("Notify", e);
         }
 
+        /// <summary>
+        /// Sends a Warning to the clients.
+        /// </summary>
         public void OnDirectorWarning(object sender, LoggerEventArgs e)
         {
             Send("Warning", e);
         }
 
+        /// <summary>
+        /// Sends an Error to the clients.
+        /// </summary>
         public void OnDirectorError(object sender, LoggerEventArgs e)
         {
             Send("Error", e);
         }
 
+        /// <summary>
+        /// Sends a Critical to the clients.
+        /// </summary>
         public void OnDirectorCritical(object sender, LoggerEventArgs e)
         {
             Send("Critical", e);
         }
 
+        /// <summary>
+        /// Sends a PercentageUpdate to the clients.
+        /// </summary>
         public void OnDirectorPercentageUpdate(object sender, LoggerEventArgs e)
         {
             Send("PercentageUpdate", e);
@@ -118,11 +142,13 @@ namespace IXVEVO.Vision.Dirctr.DNA.RestSvr
         /// </summary>
         private class ProcessLifetime : IHostLifetime
         {
+            /// <inheritdoc/>
             public Task WaitForStartAsync(CancellationToken cancellationToken)
             {
                 return Task.CompletedTask;
             }
 
+            /// <inheritdoc/>
             public Task StopAsync(CancellationToken cancellationToken)
             {
                 return Task.CompletedTask;

@@ -10,6 +10,9 @@ namespace IXVEVO.Vision.HW.Devices.Dock
     /// </summary>
     public interface IDockItem : IDeviceItem
     {
+        /// <summary>
+        /// The dock's code name, such as "Hook".
+        /// </summary>
         string CodeName { get; set; }
 
         /// <summary>
@@ -17,10 +20,19 @@ namespace IXVEVO.Vision.HW.Devices.Dock
         /// </summary>
         IDeviceList ConfigCheckList { get; set; }
 
+        /// <summary>
+        /// The dock's ports.
+        /// </summary>
         new IList<PortItem> PortList { get; set; }
 
+        /// <summary>
+        /// The sub-devices of the dock's configuration that the scan found.
+        /// </summary>
         new string[] SubDeviceIdCollection { get; set; }
 
+        /// <summary>
+        /// Reads the dock again, checks its sub-devices and sends it out.
+        /// </summary>
         void GetDeviceProperties();
     }
 
@@ -29,19 +41,28 @@ namespace IXVEVO.Vision.HW.Devices.Dock
     /// </summary>
     public class DockItem : DeviceItem, IDockItem
     {
+        /// <summary>
+        /// An empty dock.
+        /// </summary>
         public DockItem()
         {
         }
 
+        /// <summary>
+        /// A dock with every field and property of source.
+        /// </summary>
         public DockItem(DeviceItem source)
         {
             Copy(source);
         }
 
+        /// <inheritdoc/>
         public string CodeName { get; set; } = string.Empty;
 
+        /// <inheritdoc/>
         public IDeviceList ConfigCheckList { get; set; } = new DeviceList();
 
+        /// <inheritdoc/>
         public override void Copy(IDeviceItem source)
         {
             base.Copy(source);

@@ -10,6 +10,9 @@ namespace IXVEVO.Vision.HW.Devices.Dock
     /// </summary>
     public class PortItem
     {
+        /// <summary>
+        /// A port without name or hub IDs.
+        /// </summary>
         public PortItem()
         {
         }
@@ -23,10 +26,19 @@ namespace IXVEVO.Vision.HW.Devices.Dock
             HubIDs = Formatting.ConvertStringArrayToIList(attribute.Value.Split(','));
         }
 
+        /// <summary>
+        /// The port's name, such as "FrontC".
+        /// </summary>
         public string Name { get; set; } = string.Empty;
 
+        /// <summary>
+        /// The connection IDs that stand for the port.
+        /// </summary>
         public IList<string> HubIDs { get; set; } = new List<string>();
 
+        /// <summary>
+        /// The full instance path of the device in the port, empty for none.
+        /// </summary>
         public string ConnectedDevicePnpDeviceID { get; set; } = string.Empty;
 
         /// <summary>
@@ -44,6 +56,9 @@ namespace IXVEVO.Vision.HW.Devices.Dock
             return string.Empty;
         }
 
+        /// <summary>
+        /// Adds a connection ID to the port.
+        /// </summary>
         public void AppendToHubList(string id)
         {
             HubIDs.Add(id);

@@ -14,12 +14,16 @@ namespace IXVEVO.Vision.MgrInf.PDB.SqLite
     {
         private readonly string databaseFile;
 
+        /// <summary>
+        /// A provider of DADiags in &lt;LocalApplicationData&gt;/IXVEVO/VALNOREN.
+        /// </summary>
         public SQLiteDatabaseProvider()
         {
             databaseFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
                 DNAConstants.MANUFACTURER, DNAConstants.APP_NAME, DNAConstants.DB_FILE_NAME);
         }
 
+        /// <inheritdoc/>
         public DbConnection OpenConnection()
         {
             SQLiteConnection connection = new SQLiteConnection("Data Source=" + databaseFile + ";Version=3;");

@@ -5,6 +5,9 @@ namespace IXVEVO.Vision.Utils.MgrTran.Resources
     /// </summary>
     public static class TRStrings
     {
+        /// <summary>
+        /// "{0} solutions added to device {1}."
+        /// </summary>
         public const string Info_Solutions_Added_Device = "Info_Solutions_Added_Device";
     }
 }
