@@ -134,8 +134,9 @@ namespace VALNOREN.Tests
             machine.Initialize();
             DBDataHandler db = new DBDataHandler();
 
-            Assert.Equal(new[] { "Hubs", "BackLeftA", "BackRightA", "FrontC", "BackLeftC", "BackRightC", "Side", "Ethernet" },
-                db.GetDeviceAttributesFromDB(Hook.ToLower()).Select(a => a.Name));
+            Func<IEnumerable<PortItem>, IEnumerable<string>> describe = ports => ports.Select(p => p.Name + "=" + string.Join(",", p.HubIDs));
+            Assert.Equal(describe(HookData.DockPortIDs()), describe(db.GetDeviceAttributesFromDB(Hook.ToLower()).Select(a => new PortItem(a))));
+            Assert.Equal(describe(AdicoraAData.DockPortIDs()), describe(db.GetDeviceAttributesFromDB("USB\\VID_03F0&PID_046B").Select(a => new PortItem(a))));
             IList<IList<DeviceConfiguration>> configurations = db.GetDeviceConfigurations(Hook);
             Assert.Equal(HookData.GetConfigList().Select(c => c.DependentDeviceID), configurations.Single().Select(c => c.DependentDeviceID));
             IList<SolutionAction> solutions = db.GetDeviceSolutionActions(Hook, (int)eUISolutionLocation.Troubleshooting);
