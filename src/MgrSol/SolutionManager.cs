@@ -29,7 +29,6 @@ namespace IXVEVO.Vision.MgrSol
             public int ActionIndex;
             public ExecutionResult Result = new ExecutionResult();
             public IList<string> Answers = new List<string>();
-            public ManualResetEventSlim Returned = new ManualResetEventSlim();
         }
 
         private ILogger LogOut = new LoggerEngine("IXVEVO.Vision.MgrSol.SolutionManager");
@@ -44,9 +43,8 @@ namespace IXVEVO.Vision.MgrSol
         }
 
         /// <summary>
-        /// Runs each solution of the JSON list on each device, on a foreground worker that fills
-        /// in the returned result; "SolutionComplete" is notified once the solutions have run
-        /// and this call has returned.
+        /// Runs each solution of the JSON list on each device until the solutions end or one waits
+        /// for the UI, and returns the result of the run.
         /// </summary>
         public ExecutionResult ApplySolutions(IDeviceList devices, string json)
         {
@@ -60,8 +58,7 @@ namespace IXVEVO.Vision.MgrSol
                 }
             }
             run.Result.StartTime = DateTime.Now;
-            run.Result.Outcome = "Running";
-            StartWorker(run);
+            Run(run);
             return run.Result;
         }
 
@@ -83,20 +80,18 @@ namespace IXVEVO.Vision.MgrSol
                 }
                 waitingRuns.Remove(run);
             }
-            run.Result.Outcome = "Running";
-            run.Returned.Reset();
-            StartWorker(run);
+            Run(run);
             return run.Result;
         }
 
-        private void StartWorker(SolutionRun run)
-        {
-            new Thread(() => Run(run)) { IsBackground = false }.Start();
-            run.Returned.Set();
-        }
-
+        /// <summary>
+        /// Runs the actions from where the run stands, until a notification waits for the UI or
+        /// the run ends. An ended run is reported as "SolutionComplete" from a foreground worker,
+        /// so that the caller holds the result first and the process waits for the report.
+        /// </summary>
         private void Run(SolutionRun run)
         {
+            run.Result.Outcome = "Running";
             bool success = true;
             for (; success && run.PairIndex < run.Pairs.Count; run.PairIndex++, run.ActionIndex = 0)
             {
@@ -140,8 +135,8 @@ namespace IXVEVO.Vision.MgrSol
             {
                 LogOut.Error(900000, string.Format("Solution {0} failed on {1}.", run.Result.SolutionName, run.Result.DeviceInstanceID));
             }
-            run.Returned.Wait();
-            LogOut.Notify(700000, "SolutionComplete", JsonConvert.SerializeObject(run.Result), typeof(ExecutionResult));
+            string result = JsonConvert.SerializeObject(run.Result);
+            new Thread(() => LogOut.Notify(700000, "SolutionComplete", result, typeof(ExecutionResult))) { IsBackground = false }.Start();
         }
 
         /// <summary>
