@@ -127,15 +127,12 @@ namespace VALNOREN.Tests
             solution.actions.Add(new ActionItem { CommandName = "Last" });
 
             ExecutionResult result = manager.ApplySolutions(devices, JsonConvert.SerializeObject(new[] { solution }));
-            Stopwatch watch = Stopwatch.StartNew();
-            while (result.Outcome != "WaitingUI" && watch.Elapsed.TotalSeconds < 10)
-            {
-                Thread.Sleep(20);
-            }
+            Assert.Equal("WaitingUI", result.Outcome);
             Assert.Equal(new[] { "First", "SendNotification" }, device.Actions);
             Assert.Null(manager.ContinueApplySolutions(new JsonRequest { Action = "Response: Other" }));
 
             Assert.Same(result, manager.ContinueApplySolutions(new JsonRequest { Action = "response: go" }));
+            Stopwatch watch = Stopwatch.StartNew();
             while (completed.Count == 0 && watch.Elapsed.TotalSeconds < 10)
             {
                 Thread.Sleep(20);
@@ -145,10 +142,6 @@ namespace VALNOREN.Tests
 
             solution.actions[1] = new ActionItem { CommandName = "Fail" };
             ExecutionResult failed = manager.ApplySolutions(devices, JsonConvert.SerializeObject(new[] { solution }));
-            while (completed.Count == 1 && watch.Elapsed.TotalSeconds < 10)
-            {
-                Thread.Sleep(20);
-            }
             Assert.Equal("Failed", failed.Outcome);
             Assert.Equal(new[] { "First", "SendNotification", "Last", "First", "Fail" }, device.Actions);
         }
