@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using IXVEVO.Vision.Dirctr.DNA;
 using IXVEVO.Vision.HW;
 using IXVEVO.Vision.HW.Devices;
 using IXVEVO.Vision.Models;
@@ -33,6 +34,8 @@ namespace IXVEVO.Vision.MgrSol
 
         private ILogger LogOut = new LoggerEngine("IXVEVO.Vision.MgrSol.SolutionManager");
         private readonly List<SolutionRun> waitingRuns = new List<SolutionRun>();
+        private readonly object reportLock = new object();
+        private Thread lastReport;
 
         /// <summary>
         /// Raises the solutions' notifications, "SolutionComplete" among them, and errors.
@@ -87,7 +90,8 @@ namespace IXVEVO.Vision.MgrSol
         /// <summary>
         /// Runs the actions from where the run stands, until a notification waits for the UI or
         /// the run ends. An ended run is reported as "SolutionComplete" from a foreground worker,
-        /// so that the caller holds the result first and the process waits for the report.
+        /// once the solution handler has put the returned result in its saveList, so that the
+        /// report saves it; the process waits for the report.
         /// </summary>
         private void Run(SolutionRun run)
         {
@@ -136,7 +140,50 @@ namespace IXVEVO.Vision.MgrSol
                 LogOut.Error(900000, string.Format("Solution {0} failed on {1}.", run.Result.SolutionName, run.Result.DeviceInstanceID));
             }
             string result = JsonConvert.SerializeObject(run.Result);
-            new Thread(() => LogOut.Notify(700000, "SolutionComplete", result, typeof(ExecutionResult))) { IsBackground = false }.Start();
+            lock (reportLock)
+            {
+                // The report before this one saves and clears saveList first, so that this result
+                // is not cleared before its own report sees it.
+                if (lastReport != null && lastReport != Thread.CurrentThread)
+                {
+                    lastReport.Join();
+                }
+                int listed = TimesListed(run.Result);
+                lastReport = new Thread(() =>
+                {
+                    while (listed >= 0 && TimesListed(run.Result) == listed)
+                    {
+                        Thread.Sleep(10);
+                    }
+                    LogOut.Notify(700000, "SolutionComplete", result, typeof(ExecutionResult));
+                }) { IsBackground = false };
+                lastReport.Start();
+            }
+        }
+
+        /// <summary>
+        /// How often the solution handler's saveList holds the result, which the handler adds
+        /// after the call that ran it returns; -1 when this is not the manager that the handler
+        /// calls, as no one then lists its results.
+        /// </summary>
+        private int TimesListed(ExecutionResult result)
+        {
+            DirectorData data = DirectorData.GetInstance();
+            if (data.SolutionMgr != this || data.SolutionHdlr == null)
+            {
+                return -1;
+            }
+            while (true)
+            {
+                try
+                {
+                    return data.SolutionHdlr.saveList.Count(r => r == result);
+                }
+                catch (InvalidOperationException)
+                {
+                    // The list changed while it was read: read it again.
+                }
+            }
         }
 
         /// <summary>

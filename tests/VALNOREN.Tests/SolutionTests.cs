@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using IXVEVO.Vision.Dirctr.DNA;
 using IXVEVO.Vision.HW;
 using IXVEVO.Vision.HW.Devices;
 using IXVEVO.Vision.MgrSol;
@@ -109,6 +110,26 @@ namespace VALNOREN.Tests
             {
                 File.Delete(flag);
             }
+        }
+
+        [Fact]
+        public void AnExecutionIsSavedWhenTheHandlerListsItsResultLate()
+        {
+            machine.Initialize();
+            machine.ClearEvents();
+            DirectorData data = DirectorData.GetInstance();
+            IDeviceList devices = new DeviceList();
+            devices.Add(machine.App.DeviceList[machine.App.DeviceList.FindIndexByDeviceInstanceID(Dock)]);
+            SolutionAction solution = data.SolutionHdlr.GetSolution(Dock, "Solution: HealthCheck-Status", null);
+
+            // SolutionHandler.RunSolutionForDevice, its caller held between the run and the adding
+            // of the result to saveList.
+            ExecutionResult result = data.SolutionMgr.ApplySolutions(devices, JsonConvert.SerializeObject(new[] { solution }));
+            machine.WaitForNotify("SolutionComplete", 1);
+            data.SolutionHdlr.saveList.Add(result);
+
+            Assert.NotNull(machine.WaitForNotify("SolutionComplete"));
+            Assert.Equal(new[] { "Solution: HealthCheck-Status|Success" }, machine.SavedExecutions());
         }
 
         [Fact]

@@ -104,13 +104,13 @@ namespace VALNOREN.Tests
         }
 
         /// <summary>
-        /// Waits up to ten seconds for a Notify whose message is message.
+        /// Waits up to the given seconds, ten unless told, for a Notify whose message is message.
         /// </summary>
-        public LogItem WaitForNotify(string message)
+        public LogItem WaitForNotify(string message, double seconds = 10)
         {
             Stopwatch watch = Stopwatch.StartNew();
             LogItem item;
-            while ((item = Events("Notify").FirstOrDefault(e => e.LogMessage == message)) == null && watch.Elapsed.TotalSeconds < 10)
+            while ((item = Events("Notify").FirstOrDefault(e => e.LogMessage == message)) == null && watch.Elapsed.TotalSeconds < seconds)
             {
                 Thread.Sleep(20);
             }
