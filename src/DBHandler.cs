@@ -300,10 +300,8 @@ namespace IXVEVO.Vision.Dirctr.DNA
                 }
                 else
                 {
-                    LogOut.Normal(500000 + RtnCDnaDir.Code, oldDADiagsPath +" doesn't exist, copying new file as " + oldDADiagsPath+ ".");
-                    // This branch runs when DADiags exists but NewDADiags does not, so the move
-                    // throws. The log text names the wrong file.
-                    newDB.MoveTo(oldDADiagsPath);
+                    // DADiags exists but the package held no NewDADiags, so the live DB stays.
+                    LogOut.Normal(500000 + RtnCDnaDir.Code, newDADiagsPath + " doesn't exist, keeping " + oldDADiagsPath + ".");
                 }
             }
             else
@@ -368,19 +366,10 @@ namespace IXVEVO.Vision.Dirctr.DNA
 
                         columnString += Row.Table.Columns[i].ToString();
 
-                        // A value whose text parses as an int is bound as an int, and everything
-                        // else as a string. For example "42" becomes 42, "4.5" stays "4.5", and
-                        // DBNull becomes an empty string rather than NULL.
-                        if (int.TryParse(Row.ItemArray[i].ToString(), out int j))
-                        {
-                            // Parameters are named @p0, @p1 and so on, by column position, so each
-                            // name matches its slot in the VALUES list.
-                            Data.Add("@p" + i, j);
-                        }
-                        else
-                        {
-                            Data.Add("@p" + i, Row.ItemArray[i].ToString());
-                        }
+                        // Each value is bound as it was read, so NULL, numbers, text and blobs are
+                        // written back unchanged. Parameters are named @p0, @p1 and so on, by
+                        // column position, so each name matches its slot in the VALUES list.
+                        Data.Add("@p" + i, Row.ItemArray[i]);
                         valuesString += "@p" + i;
                     }
                     columnString += ") ";
@@ -456,8 +445,8 @@ namespace IXVEVO.Vision.Dirctr.DNA
                     outputFullPath += Path.DirectorySeparatorChar;
                 }
                 // The archive format is detected by SharpCompress, so the fixed ".zip" name does
-                // not limit the format. The archive is not disposed if an entry throws.
-                var archive = SharpCompress.Archives.ArchiveFactory.Open(archivePath);
+                // not limit the format. The archive is disposed even if an entry throws.
+                using var archive = SharpCompress.Archives.ArchiveFactory.Open(archivePath);
                 foreach(IArchiveEntry entry in archive.Entries)
                 {
                     //split out the files from any directores within.
@@ -483,7 +472,6 @@ namespace IXVEVO.Vision.Dirctr.DNA
                             });
                     }
                 }
-                archive.Dispose();
             }
 
             // Returns true even when the package file does not exist. UpdateDB also ignores the

@@ -499,9 +499,9 @@ namespace IXVEVO.Vision.Dirctr.DNA {
                             }
                         }
 
+                        success = true;
                     }
                 }
-                success = true;
 
             }
             catch(Exception e) {
@@ -1264,7 +1264,7 @@ namespace IXVEVO.Vision.Dirctr.DNA {
 
         /*
          * Checks whether the application runs with administrator access
-         * and stores the permission state for the UI.
+         * and sends the permission state to the UI.
          */
         private void GetAppPermissionState() {
             LogOut.Dbg3(800000 + RtnCDnaDir.Code, "Entering GetAppPermissionState()");
@@ -1275,6 +1275,7 @@ namespace IXVEVO.Vision.Dirctr.DNA {
             }
             ResultItem = new LogItem(LogSeverity.LvlUserNotify,
                 700000 + RtnCDnaDir.Code + 11, "AppPermissionState", ResultItem.Component, new MessageNotify("AppPermissionState", descrip, TranslationManager.GetDisplayMessage(descrip)), typeof(MessageNotify), ResultItem.PercentComplete);
+            OnNotify(this, new LoggerEventArgs(ResultItem));
         }
         /*
          * Simply returns if the user of the application is using administrator access or not.*/

@@ -403,11 +403,12 @@ namespace IXVEVO.Vision.Dirctr.DNA
                         {
                             completeList[swapIndex].PortID = string.Empty;
 
-                            // A device whose PortID equals its own instance ID matches an "Empty"
-                            // placeholder, and that placeholder is removed from the list.
-                            if (settingList[deviceSettingIndex].DeviceInstanceID == completeList[deviceCompleteIndex].PortID)
+                            // An "Empty" placeholder holds its port name as its instance ID, so a
+                            // placeholder that held this port is removed from the list.
+                            if (completeList[swapIndex].DeviceInstanceID == settingList[deviceSettingIndex].PortID)
                             {
-                                completeList = RemoveAnEmptyPortFromList(completeList, completeList[deviceCompleteIndex].PortID);
+                                completeList = RemoveAnEmptyPortFromList(completeList, settingList[deviceSettingIndex].PortID);
+                                deviceCompleteIndex = completeList.FindIndexByDeviceInstanceID(settingList[deviceSettingIndex].DeviceInstanceID);
                             }
                         }
                     }
@@ -618,8 +619,9 @@ namespace IXVEVO.Vision.Dirctr.DNA
                     if (connectionPortSegments.Length > 2)
                     {
                         // Only the first two segments are compared: the hub ID case-insensitively
-                        // and the second segment exactly. The port suffix is not compared.
-                        if ((connectionPortSegments[0].ToLower() == primaryConnectionPortSegments[0].ToLower()) && (connectionPortSegments[1] == primaryConnectionPortSegments[1]))
+                        // and the second segment exactly. The port suffix is not compared. A
+                        // device that already holds a port is not moved.
+                        if ((connectionPortSegments[0].ToLower() == primaryConnectionPortSegments[0].ToLower()) && (connectionPortSegments[1] == primaryConnectionPortSegments[1]) && (inComingList[deviceIndex].PortID == string.Empty))
                         {
                             LogOut.Dbg2((800000 + RtnCDnaDir.Code), string.Format("checking the primary portID:{0}, against device:{1}, connectionID:{2}", PortConnectionId, inComingList[deviceIndex].DeviceID, inComingList[deviceIndex].ConnectionPort));
                             
@@ -752,10 +754,10 @@ namespace IXVEVO.Vision.Dirctr.DNA
         internal static string StripOutHubIDForPort(string hubID)
         {
             LogOut.Dbg3((800000 + RtnCDnaDir.Code), "Entered StripOutHubIDForPort()");
-            // The default is the last four characters, which throws on IDs shorter than four
-            // characters. The pid_, dev_, brace and root_hub30 rules below override it, tried in
-            // that order.
-            string port = hubID.Substring(hubID.Length - 4);
+            // The default is the last four characters, or the whole ID when it is shorter, such as
+            // the empty ID that MakePortHub passes when no hub is at the path. The pid_, dev_,
+            // brace and root_hub30 rules below override it, tried in that order.
+            string port = hubID.Substring(Math.Max(0, hubID.Length - 4));
 
             if (hubID.ToLower().Contains("pid_"))
             {
@@ -810,7 +812,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
 
             // An address-based ID needs more than four path segments and must lie under the
             // controller's path. Otherwise the raw UsbPath is returned.
-            if ((portAddress.Length > 4) && (adrString.Contains(inComingList[hubIndex].UsbPath)))
+            if ((portAddress.Length > 4) && ((adrString + ":").StartsWith(inComingList[hubIndex].UsbPath + ":")))
             {
                 prefix = PortHandler.GetConnectionType(inComingList[hubIndex].Type);
                 prefix += PortHandler.MakePortHub(deviceIndex, inComingList);
@@ -1037,13 +1039,14 @@ namespace IXVEVO.Vision.Dirctr.DNA
 
             if ((parentHubIndex != -1) && (compareParentHubIndex != -1))
             {
-                // Contains works as a path-prefix test. The entry whose parent hub is deeper loses
-                // its PortID, so the device nearest the dock keeps the port.
-                if (inComingList[parentHubIndex].UsbPath.Contains(inComingList[compareParentHubIndex].UsbPath))
+                // A path-prefix test on whole segments, so "1:2" is not taken as a prefix of
+                // "1:21". The entry whose parent hub is deeper loses its PortID, so the device
+                // nearest the dock keeps the port.
+                if ((inComingList[parentHubIndex].UsbPath + ":").StartsWith(inComingList[compareParentHubIndex].UsbPath + ":"))
                 {
                     inComingList[compareIndex].PortID = string.Empty;
                 }
-                else if (inComingList[compareParentHubIndex].UsbPath.Contains(inComingList[parentHubIndex].UsbPath))
+                else if ((inComingList[compareParentHubIndex].UsbPath + ":").StartsWith(inComingList[parentHubIndex].UsbPath + ":"))
                 {
                     inComingList[deviceIndex].PortID = string.Empty;
                 }
@@ -1101,7 +1104,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
                     // from the device, and branch from the hub at the same port as the device.
                     if ((candidateAddress.Length > hubAddress.Length) &&
                        (inComingList[index].DeviceID.ToLower().Contains(searchThis)) && (index != deviceIndex) &&
-                       (inComingList[index].UsbPath.Contains(inComingList[hubIndex].UsbPath)) &&
+                       ((inComingList[index].UsbPath + ":").StartsWith(inComingList[hubIndex].UsbPath + ":")) &&
                        (deviceAddress[hubAddress.Length] == candidateAddress[hubAddress.Length]))
                     {
                         returnValues.Add(index);

@@ -60,13 +60,9 @@ namespace IXVEVO.Vision.Dirctr.DNA
                 i++;
             }
             
-            // The list from the first call for a device instance is kept. Later calls still build
-            // and return UI entries but never replace the cached run list, so solutions that
-            // appear in the database later can't be found through GetSolution for that instance.
-            if (!SolutionList.Keys.Contains(inComingDevice.DeviceInstanceID))
-            {
-                SolutionList.Add(inComingDevice.DeviceInstanceID, solCoreList);
-            }
+            // Each call replaces the cached run list of the device instance, so GetSolution finds
+            // the solutions that the database holds now.
+            SolutionList[inComingDevice.DeviceInstanceID] = solCoreList;
 
             // This must run after the cache entry above is added, because
             // AddDebugMonitorSolutionToCoreList only appends when the instance ID is already a
@@ -141,18 +137,24 @@ namespace IXVEVO.Vision.Dirctr.DNA
                         // This replaces whatever command parameters the database stored for the
                         // first action. The UI button's ActionName is the response text that comes
                         // back through GetSolutionNameFromResponse.
-                        slList[0].actions[0].CommandParameters = "[{\"Name\":\"Info_Message_Display_Troubleshooting\"},{\"Name\":\"SolutionWaitingUI\",\"DataValue\":\"Info_Message_Display_Troubleshooting\"},{\"Name\":\"{\\\"UiDisplayData\\\":[{\\\"Label\\\":\\\"Info_OK\\\",\\\"Type\\\":\\\"button\\\",\\\"ActionName\\\":\\\"Response: Action_display_troubleshooting_OK\\\",\\\"DataValues\\\":{}}]}\"}]";
+                        if (slList.Count > 0)
+                        {
+                            slList[0].actions[0].CommandParameters = "[{\"Name\":\"Info_Message_Display_Troubleshooting\"},{\"Name\":\"SolutionWaitingUI\",\"DataValue\":\"Info_Message_Display_Troubleshooting\"},{\"Name\":\"{\\\"UiDisplayData\\\":[{\\\"Label\\\":\\\"Info_OK\\\",\\\"Type\\\":\\\"button\\\",\\\"ActionName\\\":\\\"Response: Action_display_troubleshooting_OK\\\",\\\"DataValues\\\":{}}]}\"}]";
+                        }
                         break;
                     case "Solution: Advisory c07636296":
                         slList = DirectorData.GetInstance().DBHandler.GetDeviceSolutionActions("DISPLAY\\HPN3465", (int)Models.DNA.eSolutionType.Self);
-                        slList[0].actions[0].CommandParameters = "[{\"Name\":\"Info_Message_Customer_Advisory_c07636296\"},{\"Name\":\"SolutionWaitingUI\",\"DataValue\":\"Info_Message_Customer_Advisory_c07636296\"},{\"Name\":\"{\\\"UiDisplayData\\\":[{\\\"Label\\\":\\\"Info_OK\\\",\\\"Type\\\":\\\"button\\\",\\\"ActionName\\\":\\\"Response: Action_Customer_Advisory_c07636296_OK\\\",\\\"DataValues\\\":{}}]}\"}]";
+                        if (slList.Count > 0)
+                        {
+                            slList[0].actions[0].CommandParameters = "[{\"Name\":\"Info_Message_Customer_Advisory_c07636296\"},{\"Name\":\"SolutionWaitingUI\",\"DataValue\":\"Info_Message_Customer_Advisory_c07636296\"},{\"Name\":\"{\\\"UiDisplayData\\\":[{\\\"Label\\\":\\\"Info_OK\\\",\\\"Type\\\":\\\"button\\\",\\\"ActionName\\\":\\\"Response: Action_Customer_Advisory_c07636296_OK\\\",\\\"DataValues\\\":{}}]}\"}]";
+                        }
                         break;
                     default:
                         break;
                 }
 
                 // Nothing is appended when the name matches neither case, because slList is then
-                // the empty list created above.
+                // the empty list created above, or when the database holds no template for it.
                 if (slList.Count > 0)
                 {
                     LogOut.Test1(400000 + RtnCDnaDir.Code, string.Format("Solution:{0} added to full run list.", slList[0].SolutionName));

@@ -70,6 +70,7 @@ namespace VALNOREN.Tests
                 Assert.True(host.WaitForExit(20000));
                 Assert.Equal(0, host.ExitCode);
                 Assert.Contains("UI PercentageUpdate:", ui);
+                Assert.Matches("\"LogMessage\":\"AppPermissionState\".*\"MessageID\":\"Running_admin_(true|false)\"", ui);
                 Assert.Contains("\"LogMessage\":\"healthcheck\"", ui);
                 Assert.Contains("\"LogMessage\":\"exit\"", ui);
                 Assert.Contains("Initialization completed.", await hostOutput);

@@ -120,6 +120,12 @@ namespace VALNOREN.Tests
                 machine.Initialize();
                 Assert.Equal("BackRightC", storagePort());
                 Assert.DoesNotContain(DirectorData.GetInstance().DeviceScanList, d => d.Name == "Empty");
+
+                // A free port whose hub ID only shares the hub with a placed device leaves it there.
+                File.WriteAllText("portlist.ini", "BackRightC=2807:1:9\n");
+                machine.Initialize();
+                Assert.Equal("BackLeftA", machine.Device("SanDisk Ultra USB Device").PortID);
+                Assert.Contains(DirectorData.GetInstance().DeviceScanList, d => d.Name == "Empty" && d.PortID == "BackRightC");
             }
             finally
             {
