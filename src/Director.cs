@@ -5,12 +5,9 @@ using IXVEVO.Vision.HW.Devices;
 using IXVEVO.Vision.HW.Devices.Dock;
 using IXVEVO.Vision.HW.PCim;
 using System.IO;
-using System.Linq;
-using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Microsoft.AspNetCore.SignalR.Client;
 using System.Diagnostics;
 using IXVEVO.Vision.Dirctr.DNA.RestSvr;
@@ -22,7 +19,6 @@ using IXVEVO.Vision.Utils.Logging;
 using IXVEVO.Vision.Utils.MgrCnfg;
 using IXVEVO.Vision.Utils.MgrTran;
 using IXVEVO.Vision.Utils.MgrTran.Resources;
-using System.Threading;
 using System.Security.Principal;
 
 

@@ -1,13 +1,8 @@
 using System;
 using IXVEVO.Vision.HW;
 using IXVEVO.Vision.HW.Devices;
-using IXVEVO.Vision.HW.Devices.Dock;
 using IXVEVO.Vision.HW.SetupDI;
 using IXVEVO.Vision.Utils.Logging;
-using IXVEVO.Vision.Utils.MgrTran;
-using Newtonsoft.Json.Linq;
-using IXVEVO.Vision.Dirctr.DNA;
-using IXVEVO.Vision.Models;
 using Newtonsoft.Json;
 using Formatting = IXVEVO.Vision.HW.SetupDI.Formatting;
 

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
 using IXVEVO.Vision.Utils.Logging;
 using IXVEVO.Vision.HW;
 using IXVEVO.Vision.HW.Devices;
