@@ -282,7 +282,6 @@ namespace IXVEVO.Vision.Dirctr.DNA {
             LogOut.Dbg3(800000 + RtnCDnaDir.Code, "Entering SendApplicationVersion()");
             LogItem outComing = new LogItem();
             AppVersion appVersions = new AppVersion();
-            string jsonOut = string.Empty;
             //Director
             appVersions = CheckAndLogVersion("VALNOREN.exe", appVersions);
             //UI
@@ -345,8 +344,7 @@ namespace IXVEVO.Vision.Dirctr.DNA {
             // 555 marks the version response; 554 is used for each per-file log line.
             outComing.ReturnCode = (500000 + RtnCDnaDir.Code + 555).ToString(); // Response 
             outComing.LogMessage = "Sending Version";
-            jsonOut = JsonConvert.SerializeObject(appVersions);
-            outComing.Data = jsonOut;
+            outComing.Data = JsonConvert.SerializeObject(appVersions);
             outComing.DataType = typeof(AppVersion);
 
             LogOut.Normal(500000 + RtnCDnaDir.Code + 555, outComing.LogMessage, outComing.Data, outComing.DataType);
@@ -768,7 +766,6 @@ namespace IXVEVO.Vision.Dirctr.DNA {
             int i = 0;
             int cnt = 0;
             IList<PortItem> dockPortsList = new List<PortItem>();
-            PropertyItem myPortItem = new PropertyItem();
             SetPrimaryInstanceIDByType(ref inComingList, "Dock");  // set property to computer of DD, primary to devicelist
             if (primaryInstanceID != string.Empty) {
                 LogOut.Dbg2(800000 + RtnCDnaDir.Code, String.Format("primaryInstanceID={0}", primaryInstanceID));
@@ -877,7 +874,7 @@ namespace IXVEVO.Vision.Dirctr.DNA {
                 IDockItem dockItem = new DockItem((DeviceItem)inComing);
                 dockItem.CodeName = dockName;
                 FillDockConfiguration(dockItem, inComingList);
-                ((IDeviceItem)inComingList[dockIndex]).Copy((IDeviceItem)dockItem);
+                ((IDeviceItem)inComingList[dockIndex]).Copy(dockItem);
             } else {
                 LogOut.Error(900000 + RtnCDnaDir.Code, String.Format("Item {0} is not found in Device List!", inComing.PNPDeviceID));
             }
@@ -1158,8 +1155,8 @@ namespace IXVEVO.Vision.Dirctr.DNA {
                 // The "ROOT" item is treated as the host PC and gets its Model and BIOS version
                 // from the system information.
                 if (connectionType == "ROOT") {
-                    inComing.DeviceProperties.UpdateOrAdd(new IXVEVO.Vision.HW.PCim.PropertyItem("Model", inComing.CurrentController.GetSystemInformationValue("SystemProductName"), "string"));
-                    inComing.DeviceProperties.UpdateOrAdd(new IXVEVO.Vision.HW.PCim.PropertyItem("BIOSVersion[]", inComing.CurrentController.GetSystemInformationValue("BIOSVersion"), "string"));
+                    inComing.DeviceProperties.UpdateOrAdd(new PropertyItem("Model", inComing.CurrentController.GetSystemInformationValue("SystemProductName"), "string"));
+                    inComing.DeviceProperties.UpdateOrAdd(new PropertyItem("BIOSVersion[]", inComing.CurrentController.GetSystemInformationValue("BIOSVersion"), "string"));
                     LogOut.Dbg2(800000 + RtnCDnaDir.Code, String.Format("Assuming ROOT connection is primary system : {0}", inComing.CurrentController.GetSystemInformationValue("SystemProductName")));
                 }
                 inComing.LogEventSender = new LoggerEventSvc();

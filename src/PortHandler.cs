@@ -41,7 +41,6 @@ namespace IXVEVO.Vision.Dirctr.DNA
         {
             LogOut.Dbg3((800000 + RtnCDnaDir.Code), "Entered SetAnyPortID()");
             string sID = string.Empty;
-            string hubID = string.Empty;
 
             string prefix = PortHandler.GetConnectionType(inComingList[deviceIndex].Type);
             string searchUSBPath = PortHandler.GetHubUSBPathFromDeviceUSBPath(deviceIndex, inComingList);
@@ -964,7 +963,6 @@ namespace IXVEVO.Vision.Dirctr.DNA
         {
             LogOut.Dbg3((800000 + RtnCDnaDir.Code), "Entered AdjustPortIDByFindingEntryPoint()");
 
-            System.Collections.Generic.IList<IXVEVO.Vision.HW.Devices.Dock.PortItem> portIds = inComingList[primaryIndex].PortList;
             int leafIndex = GetIndexOfSubDeviceWithPortID(deviceIndex, hubIndex, inComingList);
 
             if (leafIndex != -1)
@@ -1058,7 +1056,6 @@ namespace IXVEVO.Vision.Dirctr.DNA
             int index = 0;
             int returnIndex = -1;
             bool found = false;
-            string controllerPortPrefix = string.Empty;
 
             while (!found && (index < subDeviceIndexes.Count))
             {
@@ -1289,7 +1286,6 @@ namespace IXVEVO.Vision.Dirctr.DNA
         {
             LogOut.Dbg3((800000 + RtnCDnaDir.Code), "Entered MakePortHub()");
             string returnString = string.Empty;
-            string[] portAddress = inComingList[deviceIndex].UsbPath.Split(':');
 
             string searchUSBPath = PortHandler.GetHubUSBPathFromDeviceUSBPath(deviceIndex, inComingList);
 

@@ -27,7 +27,6 @@ namespace IXVEVO.Vision.Dirctr.DNA
         {
             LogOut.Dbg3(800000 + RtnCDnaDir.Code, "Entering FillSolutionsForDevice()");
 
-            int i = 0;
             Models.DNA.SolHdlrSolRequestList solCoreList = new Models.DNA.SolHdlrSolRequestList();
             IList<Models.DNA.SolutionAction> slList = DirectorData.GetInstance().DBHandler.GetDeviceSolutionActions(inComingDevice.DeviceID, (int)Models.DNA.eUISolutionLocation.Troubleshooting);
             IList<Models.DNA.UISolution> uiReturn = new List<Models.DNA.UISolution>();
@@ -54,8 +53,6 @@ namespace IXVEVO.Vision.Dirctr.DNA
 
                 LogOut.Dbg2(800000 + RtnCDnaDir.Code, string.Format("Solution:{0} set to UI location:{1}.", sL.SolutionName, solLocation));
                 uiReturn.Add(new Models.DNA.UISolution(sL.SolutionName, sL.SolutionID, sL.SolutionTypeID, solLocation,Utils.MgrTran.TranslationManager.GetDisplayMessage(sL.SolutionName)));
-
-                i++;
             }
             
             // Each call replaces the cached run list of the device instance, so GetSolution finds
@@ -177,8 +174,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
             if (inComingDevice != null)
             {
                 IDeviceList dl = new DeviceList();
-                // The cast throws if the device item does not also implement IListDevice.
-                dl.Add((IListDevice)inComingDevice);
+                dl.Add(inComingDevice);
 
                 IList<Models.DNA.SolutionAction> dnaDeviceList = new List<Models.DNA.SolutionAction>();
                 // ApplySolutions takes JSON, so the single solution is sent as a one-element JSON
