@@ -798,7 +798,7 @@ namespace IXVEVO.Vision.Dirctr.DNA {
                         if (hubIndex != -1) {
                             inComingList = PortHandler.SetPortIDsConnectedToHub(hubIndex, dockIndex, inComingList);
                         } else {
-                            LogOut.Warn(600000 + RtnCDnaDir.Code, string.Format("Hub index not found. Bypass.", new object[] { }));
+                            LogOut.Warn(600000 + RtnCDnaDir.Code, "Hub index not found. Bypass.");
                         }
                     }
                     i = 0;
@@ -1023,7 +1023,7 @@ namespace IXVEVO.Vision.Dirctr.DNA {
                     // devices only the first becomes a dock sub-item.
                     index = DirectorData.GetInstance().DeviceScanList.FindFirstIndexByDeviceID(subDeviceID);
                     if (index != -1) {
-                        LogOut.Dbg2(800000 + RtnCDnaDir.Code, String.Format("Dock SubItem FOUND"));
+                        LogOut.Dbg2(800000 + RtnCDnaDir.Code, "Dock SubItem FOUND");
                         ((IDeviceItem)DirectorData.GetInstance().DeviceScanList[index]).SubItemOf = "Dock";
                         switch (((IDeviceItem)DirectorData.GetInstance().DeviceScanList[index]).Type) {
                             case "DisplayAdapter":

@@ -337,7 +337,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
                 }
             }
 
-            LogOut.Dbg2((800000 + RtnCDnaDir.Code), string.Format("Finializing Port ID setup completed."));
+            LogOut.Dbg2((800000 + RtnCDnaDir.Code), "Finializing Port ID setup completed.");
 
             return outGoing;
         }
@@ -627,12 +627,12 @@ namespace IXVEVO.Vision.Dirctr.DNA
                                 if ((inComingList[deviceIndex].Type == CONNECT_NIC) && (portIDHolder == "Ethernet"))
                                 {
                                     foundIndex = deviceIndex;
-                                    LogOut.Dbg2((800000 + RtnCDnaDir.Code), string.Format("Found device on empty port."));
+                                    LogOut.Dbg2((800000 + RtnCDnaDir.Code), "Found device on empty port.");
                                 }
                                 else if (portIDHolder != "Ethernet")
                                 {
                                     foundIndex = deviceIndex;
-                                    LogOut.Dbg2((800000 + RtnCDnaDir.Code), string.Format("Found device on empty port."));
+                                    LogOut.Dbg2((800000 + RtnCDnaDir.Code), "Found device on empty port.");
                                 }
                             }
                         }

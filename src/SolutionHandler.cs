@@ -84,7 +84,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
                 (string)(inComingDevice.GetProperty("Manufacturer")) == "IXVEVO" &&
                 slList.Count < 6)
             {
-                LogOut.Test1(400000 + RtnCDnaDir.Code, string.Format("TESING - test1.flg flag set."));
+                LogOut.Test1(400000 + RtnCDnaDir.Code, "TESING - test1.flg flag set.");
 
                 Models.DNA.UISolution S_DisplayTroubleShooting = new Models.DNA.UISolution();
                 S_DisplayTroubleShooting.SolutionID = (int)Models.DNA.eSolutionID.S_DisplayTroubleShooting;
@@ -241,7 +241,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
                     {
                         solutionFound = true;
                         sA = solCoreList.SolutionList[i];
-                        LogOut.Dbg2(800000 + RtnCDnaDir.Code, string.Format("Found solution in list."));
+                        LogOut.Dbg2(800000 + RtnCDnaDir.Code, "Found solution in list.");
                     }
                     else
                     {
