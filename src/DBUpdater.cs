@@ -38,9 +38,9 @@ namespace IXVEVO.Vision.Dirctr.DNA
         /// DBUpdater shares them.
         /// </summary>
         private static IDataBaseProvider _dbProvider = SetupDBConnection();
-        private string appDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "IXVEVO", "VALNOREN");
-        private string storageSubPath = "storage";
-        private string archiveSubPath = "archive";
+        private string appDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), DNAConstants.MANUFACTURER, DNAConstants.APP_NAME);
+        private string storageSubPath = DNAConstants.STORAGE;
+        private string archiveSubPath = DNAConstants.ARCHIVE;
         private Dictionary<string, string> updateTables = new Dictionary<string, string>();
         private Dictionary<string, List<DataRow>> updateInfo = new Dictionary<string, List<DataRow>>();
         private bool foundOriginalDB = false;
@@ -75,7 +75,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
             LogOut.Notify(700000 + RtnCDnaDir.Code, "Checking for update files...");
             LogOut.Dbg1(800000 + RtnCDnaDir.Code, "checking for dddwupkg.zip file in LocalAppData...");
             // check for the appData path for a dddwupkg.zip file
-            if (File.Exists(Path.Combine(appDataPath, "dddwupkg.zip")))
+            if (File.Exists(Path.Combine(appDataPath, DNAConstants.UPDATE_PACKAGE)))
             {
                 LogOut.Normal(5000000 + RtnCDnaDir.Code, "Found dddwupkg.zip in " + appDataPath + ". Scheduling DB update.");
                 return true;
@@ -112,7 +112,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
             // Dynamic rows are read before extraction, while the old DADiags file is still in
             // place. The package overwrites files in appDataPath, so reading afterwards could
             // return the packaged data instead.
-            if (File.Exists(Path.Combine(appDataPath, "DADiags")) && !forceOverwrite)
+            if (File.Exists(Path.Combine(appDataPath, DNAConstants.DB_FILE_NAME)) && !forceOverwrite)
             {
                 foundOriginalDB = true;
                 LogOut.Normal(500000 + RtnCDnaDir.Code, "Reading Dynamic Tables...");
@@ -147,20 +147,20 @@ namespace IXVEVO.Vision.Dirctr.DNA
                 LogOut.Normal(500000 + RtnCDnaDir.Code, "Forcing an Overwrite.");
                 // With forceOverwrite the old file is deleted and no rows are kept, so
                 // foundOriginalDB stays false and nothing is written back.
-                if (File.Exists(Path.Combine(appDataPath, "DADiags")))
+                if (File.Exists(Path.Combine(appDataPath, DNAConstants.DB_FILE_NAME)))
                 {
                     LogOut.Normal(500000 + RtnCDnaDir.Code, "DB exists, Deleting and moving to extracting the new one.");
-                    File.Delete(Path.Combine(appDataPath, "DADiags"));
+                    File.Delete(Path.Combine(appDataPath, DNAConstants.DB_FILE_NAME));
                 }
             }
             else
             {
-                LogOut.Normal(500000 + RtnCDnaDir.Code, string.Format("{0} not found. Moving to extract file.", "DADiags"));
+                LogOut.Normal(500000 + RtnCDnaDir.Code, string.Format("{0} not found. Moving to extract file.", DNAConstants.DB_FILE_NAME));
             }
 
             #endregion
             // extract the DADiags file from the new package. If everything checks out, we'll put it in place later.
-            ExtractPackageFiles("dddwupkg.zip");
+            ExtractPackageFiles(DNAConstants.UPDATE_PACKAGE);
             // check the storage and archive paths and create them if they don't exist.
             storagePath = Path.Combine(appDataPath, storageSubPath);
             archivePath = Path.Combine(appDataPath, archiveSubPath);
@@ -185,8 +185,8 @@ namespace IXVEVO.Vision.Dirctr.DNA
                 }
             }
 
-            string oldArchivedDBPath = Path.Combine(archivePath, "DADiags");
-            string oldDADiagsPath = Path.Combine(appDataPath, "DADiags");
+            string oldArchivedDBPath = Path.Combine(archivePath, DNAConstants.DB_FILE_NAME);
+            string oldDADiagsPath = Path.Combine(appDataPath, DNAConstants.DB_FILE_NAME);
             string newDADiagsPath = Path.Combine(appDataPath, "NewDADiags");
             FileInfo newDB = new FileInfo(newDADiagsPath);
             //if there's already a DADiags file here, archive it.
@@ -310,7 +310,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
         private bool InsertDataintoDBDirectly(string query, Dictionary<string, object> parameters)
         { 
             LogOut.Dbg3(800000 + RtnCDnaDir.Code, "Entering InsertDataintoDBDirectly()");
-            string target = Path.Combine(appDataPath, "DADiags");
+            string target = Path.Combine(appDataPath, DNAConstants.DB_FILE_NAME);
 
             // A new connection is opened and disposed for every row, with no transaction spanning
             // the rows.

@@ -285,7 +285,7 @@ namespace IXVEVO.Vision.Dirctr.DNA {
             //Director
             appVersions = CheckAndLogVersion("VALNOREN.exe", appVersions);
             //UI
-            appVersions = CheckAndLogVersion(ConfigManager.GetAppSettings("UILocation") + "\\UIDDDW.exe", appVersions);
+            appVersions = CheckAndLogVersion(ConfigManager.GetAppSettings("UILocation") + "\\" + DNAConstants.UI_EXE, appVersions);
             //IXVEVO.Vision.Dirctr.DNA.RestSvr.dll
             appVersions = CheckAndLogVersion("IXVEVO.Vision.Dirctr.DNA.RestSvr.dll", appVersions);
             //IXVEVO.Vision.Dirctr.DNA.DBHndl.dll
@@ -629,7 +629,7 @@ namespace IXVEVO.Vision.Dirctr.DNA {
                 LogOut.Dbg1(800000 + RtnCDnaDir.Code, String.Format("Sending to UI, Device Name:{0}, Device Model:{1}, DeviceID:{2}, at Port:{3}, ConnectionID:{4}, USBPath:{5}, Type:{6}", device.Name, device.GetProperty("Model"), device.DeviceID, device.PortID, device.ConnectionPort, device.UsbPath, device.Type));
                 if (device.PortID != string.Empty) { // removes undefined Ports from filling the UI
                     if (device.DeviceID == string.Empty) {
-                        LogOut.Normal(500000 + RtnCDnaDir.Code, String.Format("Filling UI port:{0}, with Type:{1}, Full DeviceID:{2}\\{3}", device.PortID, device.Type, "Empty", device.DeviceInstanceID));
+                        LogOut.Normal(500000 + RtnCDnaDir.Code, String.Format("Filling UI port:{0}, with Type:{1}, Full DeviceID:{2}\\{3}", device.PortID, device.Type, DNAConstants.EMPTY_DEVICE, device.DeviceInstanceID));
                     } else {
                         LogOut.Normal(500000 + RtnCDnaDir.Code, String.Format("Filling UI port:{0}, with Type:{1}, Full DeviceID:{2}\\{3}", device.PortID, device.Type, device.DeviceID, device.DeviceInstanceID));
                     }

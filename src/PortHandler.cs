@@ -98,7 +98,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
 
                 // Entries marked "partial device" keep that marker rather than being given a dock
                 // port.
-                if (inComingList[deviceIndex].PortID != "partial device")
+                if (inComingList[deviceIndex].PortID != DNAConstants.USB_PARTIAL_DEVICE)
                 {
                     inComingList[deviceIndex].PortID = PortIDDeviceIsConnectedTo(deviceIndex, hubIndex, primaryIndex, inComingList);
                 }
@@ -485,7 +485,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
 
             for (int index = 0; index < inComingList.Count; index++)
             {
-                if (inComingList[index].Name != "Empty")
+                if (inComingList[index].Name != DNAConstants.EMPTY_DEVICE)
                 {
                     returnList.Add(inComingList[index]);
                 }
@@ -569,7 +569,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
                         // RemoveAnEmptyPortFromList depend on that to find it and remove it later.
                         emptyPort.DeviceInstanceID = portIdList[portId].Name;
                         emptyPort.PortID = portIdList[portId].Name;
-                        emptyPort.Name = "Empty";
+                        emptyPort.Name = DNAConstants.EMPTY_DEVICE;
                         emptyPort.Type = "All Type";
                         emptyPort.Status = "OK";
                         emptyPort.SetProperty("Solutions", JsonConvert.SerializeObject(DBHandler.FindAndReturnTheRescanSolution()), "string");

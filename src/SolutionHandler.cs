@@ -81,7 +81,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
             // debug test adding solution
             if (LogOut.SystemSeverityLevel() == LogSeverity.Test1 &&
                 inComingDevice.Type == "Monitor" &&
-                (string)(inComingDevice.GetProperty("Manufacturer")) == "IXVEVO" &&
+                (string)(inComingDevice.GetProperty("Manufacturer")) == DNAConstants.MANUFACTURER &&
                 slList.Count < 6)
             {
                 LogOut.Test1(400000 + RtnCDnaDir.Code, "TESING - test1.flg flag set.");

@@ -44,7 +44,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
             // instance and not to this one.
             KillPreviousInstances();
 
-            Console.Title = "VALNOREN"; // Changes the window title.
+            Console.Title = DNAConstants.APP_NAME; // Changes the window title.
 
             try
             {
@@ -82,11 +82,11 @@ namespace IXVEVO.Vision.Dirctr.DNA
         /// </summary>
         private static void KillPreviousInstances()
         {
-            IntPtr hwnd = DLLImports.FindWindow(null, "VALNOREN");
+            IntPtr hwnd = DLLImports.FindWindow(null, DNAConstants.APP_NAME);
             if (hwnd != IntPtr.Zero)
             {
-                UIntPtr hWMClose = new UIntPtr(61536); // 0xF060 = 61536
-                DLLImports.SendMessage(hwnd, 0x0112, hWMClose, IntPtr.Zero);
+                UIntPtr hWMClose = new UIntPtr(DNAConstants.SC_CLOSE);
+                DLLImports.SendMessage(hwnd, DNAConstants.WM_SYSCOMMAND, hWMClose, IntPtr.Zero);
             }
         }
 
@@ -232,7 +232,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
                 runUI.StartInfo.FileName = Path.Combine(
                     LogOut.GetWorkingDirectory(),
                     ConfigManager.GetAppSettings("UILocation"),
-                    "UIDDDW.exe");
+                    DNAConstants.UI_EXE);
                 runUI.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
                 runUI.Start();
 
@@ -273,7 +273,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
 
         static void ShowConsoleWindow(bool show)
         {
-            IntPtr hwnd = DLLImports.FindWindow(null, "VALNOREN");
+            IntPtr hwnd = DLLImports.FindWindow(null, DNAConstants.APP_NAME);
             if (hwnd != IntPtr.Zero)
             {
                 LogOut.Normal(500000 + RtnCDnaDir.Code, string.Format("Setting the Console window to show: {0}.", show));
