@@ -905,91 +905,91 @@ namespace IXVEVO.Vision.Dirctr.DNA {
                     DirectorData.GetInstance().DeviceScanList = PortHandler.CleanUpPortID(i, primaryIndex, DirectorData.GetInstance().DeviceScanList);
                     switch (((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i]).Type) {
                         case "All Type":
-                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "None");
+                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_NONE);
                             break;
                         case "Audio":
-                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "None");
+                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_NONE);
                             break;
                         case "Battery":
-                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "BAT");
+                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_BATTERY);
                             break;
                         case "BluetoothController":
-                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "BLTH");
+                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_BLUETOOTH);
                             break;
                         case "BluetoothPort":
-                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "None");
+                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_NONE);
                             break;
                         case "Camera":
-                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "CAM");
+                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_CAMERA);
                             break;
                         case "Computer":
-                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "ROOT");
+                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_ROOT);
                             break;
                         case "DisplayAdapter":
-                            AddVideoToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "DisplayAdapter", "PCI");
+                            AddVideoToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "DisplayAdapter", PortHandler.CONNECT_PCI);
                             break;
                         case "Dock":
                             // Every Dock is routed here and each one is added, but port mapping
                             // used only the first Dock.
                             containerDevice = true;
-                            AddDockToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], DockData.GetDockCodeNameFromID(DirectorData.GetInstance().DeviceScanList[i].DeviceID), "USB", DirectorData.GetInstance().DeviceScanList);
+                            AddDockToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], DockData.GetDockCodeNameFromID(DirectorData.GetInstance().DeviceScanList[i].DeviceID), PortHandler.CONNECT_USB, DirectorData.GetInstance().DeviceScanList);
                             break;
                         case "HIDKeyboard":
-                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "USB");
+                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_USB);
                             break;
                         case "HIDMouse":
-                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "USB");
+                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_USB);
                             break;
                         case "HIDPhone":
-                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "None");
+                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_NONE);
                             break;
                         case "HIDPointingDevice":
-                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "USB");
+                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_USB);
                             break;
                         case "HIDPowerButton":
-                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "None");
+                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_NONE);
                             break;
                         case "MassStorageNVMe":
-                            AddSataToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "PCI");
+                            AddSataToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_PCI);
                             break;
                         case "MassStorageSata":
-                            AddSataToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "USB");
+                            AddSataToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_USB);
                             break;
                         case "MassStorageSCSI":
-                            AddSataToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "SAS");
+                            AddSataToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_SAS);
                             break;
                         case "Memory":
-                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "None");
+                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_NONE);
                             break;
                         case "Monitor":
-                            AddVideoToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "Monitor", "VGA");
+                            AddVideoToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "Monitor", PortHandler.CONNECT_VGA);
                             break;
                         case "Motherboard":
-                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "MBD");
+                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_MOTHER_BOARD);
                             break;
                         case "NIC":
-                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "NIC");
+                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_NIC);
                             break;
                         case "Power":
-                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "None");
+                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_NONE);
                             break;
                         case "Processor":
-                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "None");
+                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_NONE);
                             break;
                         case "System":
-                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "None");
+                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_NONE);
                             break;
                         case "Thunderbolt":
-                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "None");
+                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_NONE);
                             break;
                         case "USBController":
-                            AddUSBControllerToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "UCNTRL");
+                            AddUSBControllerToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_USB_CONTROLLER);
                             break;
                         case "USBHub":
-                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "USB");
+                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_USB);
                             break;
                         case "USBPort":
-                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], "USB");
+                            AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[i], PortHandler.CONNECT_USB);
                             break;
                     }
                 }
@@ -1027,13 +1027,13 @@ namespace IXVEVO.Vision.Dirctr.DNA {
                         ((IDeviceItem)DirectorData.GetInstance().DeviceScanList[index]).SubItemOf = "Dock";
                         switch (((IDeviceItem)DirectorData.GetInstance().DeviceScanList[index]).Type) {
                             case "DisplayAdapter":
-                                AddVideoToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[index], "DisplayAdapter", "None");
+                                AddVideoToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[index], "DisplayAdapter", PortHandler.CONNECT_NONE);
                                 break;
                             case "USBController":
                                 AddUSBControllerToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[index], "CNTRL");
                                 break;
                             default:
-                                AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[index], "None");
+                                AddToDeviceList((IDeviceItem)DirectorData.GetInstance().DeviceScanList[index], PortHandler.CONNECT_NONE);
                                 break;
                         }
                         NotifyToUI(700000 + 17, String.Format("Adding Dock Sub-Device: {0}", ((IDeviceItem)DirectorData.GetInstance().DeviceScanList[index]).Name));
@@ -1154,7 +1154,7 @@ namespace IXVEVO.Vision.Dirctr.DNA {
                 LogOut.Dbg2(800000 + RtnCDnaDir.Code, String.Format("Adding device {0} to primary DeviceList", inComing.PNPDeviceID));
                 // The "ROOT" item is treated as the host PC and gets its Model and BIOS version
                 // from the system information.
-                if (connectionType == "ROOT") {
+                if (connectionType == PortHandler.CONNECT_ROOT) {
                     inComing.DeviceProperties.UpdateOrAdd(new PropertyItem("Model", inComing.CurrentController.GetSystemInformationValue("SystemProductName"), "string"));
                     inComing.DeviceProperties.UpdateOrAdd(new PropertyItem("BIOSVersion[]", inComing.CurrentController.GetSystemInformationValue("BIOSVersion"), "string"));
                     LogOut.Dbg2(800000 + RtnCDnaDir.Code, String.Format("Assuming ROOT connection is primary system : {0}", inComing.CurrentController.GetSystemInformationValue("SystemProductName")));
