@@ -10,99 +10,99 @@ namespace IXVEVO.Vision.Dirctr.DNA
     /// </summary>
     public static class AdicoraDData
     {
-        public static bool IsAdicoraD(IDeviceItem deviceID)
+        public static bool IsAdicoraD(IDeviceItem device)
         {
             // Same rule as IsAdicoraA. Interface children such as "&MI_00" have three or more '&'
             // parts and are rejected.
-            return deviceID.DeviceID.Contains("USB\\VID_03F0&PID_0A6B") && deviceID.DeviceID.Split('&').Length < 3;
+            return device.DeviceID.Contains("USB\\VID_03F0&PID_0A6B") && device.DeviceID.Split('&').Length < 3;
         }
 
         public static IList<Models.DNA.DeviceConfiguration> GetConfigList()
         {
-            IList<Models.DNA.DeviceConfiguration> dl = new List<Models.DNA.DeviceConfiguration>();
+            IList<Models.DNA.DeviceConfiguration> configItems = new List<Models.DNA.DeviceConfiguration>();
             Models.DNA.DeviceConfiguration deviceConfiguration = new Models.DNA.DeviceConfiguration();
 
-            dl.Clear();
+            configItems.Clear();
 
             deviceConfiguration.DependentDeviceID = @"USB\VID_03F0&PID_096B";
-            dl.Add(deviceConfiguration);
+            configItems.Add(deviceConfiguration);
             deviceConfiguration = new Models.DNA.DeviceConfiguration();
             deviceConfiguration.DependentDeviceID = @"USB\VID_03F0&PID_0E6B";
-            dl.Add(deviceConfiguration);
+            configItems.Add(deviceConfiguration);
             deviceConfiguration = new Models.DNA.DeviceConfiguration();
             deviceConfiguration.DependentDeviceID = @"USB\VID_03F0&PID_0A6B&MI_00";
-            dl.Add(deviceConfiguration);
+            configItems.Add(deviceConfiguration);
             deviceConfiguration = new Models.DNA.DeviceConfiguration();
             deviceConfiguration.DependentDeviceID = @"USB\VID_03F0&PID_0A6B&MI_01";
-            dl.Add(deviceConfiguration);
+            configItems.Add(deviceConfiguration);
             deviceConfiguration = new Models.DNA.DeviceConfiguration();
             deviceConfiguration.DependentDeviceID = @"USB\VID_03F0&PID_0A6B&MI_02";
-            dl.Add(deviceConfiguration);
+            configItems.Add(deviceConfiguration);
             deviceConfiguration = new Models.DNA.DeviceConfiguration();
             deviceConfiguration.DependentDeviceID = @"HID\VID_03F0&PID_0A6B&MI_02&COL01";
-            dl.Add(deviceConfiguration);
+            configItems.Add(deviceConfiguration);
             deviceConfiguration = new Models.DNA.DeviceConfiguration();
             deviceConfiguration.DependentDeviceID = @"HID\VID_03F0&PID_0A6B&MI_02&COL02";
-            dl.Add(deviceConfiguration);
+            configItems.Add(deviceConfiguration);
             deviceConfiguration = new Models.DNA.DeviceConfiguration();
             deviceConfiguration.DependentDeviceID = @"USB\VID_03F0&PID_0C6B";
-            dl.Add(deviceConfiguration);
+            configItems.Add(deviceConfiguration);
             deviceConfiguration = new Models.DNA.DeviceConfiguration();
             deviceConfiguration.DependentDeviceID = @"USB\VID_03F0&PID_0D6B";
-            dl.Add(deviceConfiguration);
+            configItems.Add(deviceConfiguration);
             deviceConfiguration = new Models.DNA.DeviceConfiguration();
             deviceConfiguration.DependentDeviceID = @"USB\VID_17E9&PID_601E";
-            dl.Add(deviceConfiguration);
+            configItems.Add(deviceConfiguration);
             deviceConfiguration = new Models.DNA.DeviceConfiguration();
             deviceConfiguration.DependentDeviceID = @"USB\VID_17E9&PID_601E&MI_00";
-            dl.Add(deviceConfiguration);
+            configItems.Add(deviceConfiguration);
             deviceConfiguration = new Models.DNA.DeviceConfiguration();
             deviceConfiguration.DependentDeviceID = @"USB\VID_0BDA&PID_8153";
-            dl.Add(deviceConfiguration);
+            configItems.Add(deviceConfiguration);
 
-            return dl;
+            return configItems;
         }
         public static IList<HW.Devices.Dock.PortItem> DockPortIDs()
         {
-            IList<HW.Devices.Dock.PortItem> dl = new List<HW.Devices.Dock.PortItem>();
+            IList<HW.Devices.Dock.PortItem> portIDs = new List<HW.Devices.Dock.PortItem>();
             HW.Devices.Dock.PortItem portItem = new HW.Devices.Dock.PortItem();
 
             // The port table below repeats AdicoraAData.DockPortIDs entry for entry.
             portItem.Name = "Hubs";
             portItem.HubIDs = HW.SetupDI.Formatting.ConvertStringArrayToIList("OOT_HUB30,PID_0C6B,PID_0D6B,PID_0E6B,PID_096B,PID_086B,PID_066B,PID_076B".Split(','));
-            dl.Add(portItem);
+            portIDs.Add(portItem);
 
             portItem = new HW.Devices.Dock.PortItem();
             portItem.Name = "BackTopA";
             portItem.HubIDs = HW.SetupDI.Formatting.ConvertStringArrayToIList("0E6B:4:4,0D6B:4:4,076B:4:4".Split(','));
-            dl.Add(portItem);
+            portIDs.Add(portItem);
 
             portItem = new HW.Devices.Dock.PortItem();
             portItem.Name = "BackBottomA";
             portItem.HubIDs = HW.SetupDI.Formatting.ConvertStringArrayToIList("0E6B:3:3,086B:3:3".Split(','));
-            dl.Add(portItem);
+            portIDs.Add(portItem);
 
             portItem = new HW.Devices.Dock.PortItem();
             portItem.Name = "SideBackA";
             portItem.HubIDs = HW.SetupDI.Formatting.ConvertStringArrayToIList("0E6B:2:2,086B:2:2".Split(','));
-            dl.Add(portItem);
+            portIDs.Add(portItem);
 
             portItem = new HW.Devices.Dock.PortItem();
             portItem.Name = "SideFrontA";
             portItem.HubIDs = HW.SetupDI.Formatting.ConvertStringArrayToIList("0E6B:1:1,086B:1:1".Split(','));
-            dl.Add(portItem);
+            portIDs.Add(portItem);
 
             portItem = new HW.Devices.Dock.PortItem();
             portItem.Name = "FrontC";
             portItem.HubIDs = HW.SetupDI.Formatting.ConvertStringArrayToIList("0C6B:1:1,066B:1:1".Split(','));
-            dl.Add(portItem);
+            portIDs.Add(portItem);
 
             portItem = new HW.Devices.Dock.PortItem();
             portItem.Name = "Ethernet";
             portItem.HubIDs = HW.SetupDI.Formatting.ConvertStringArrayToIList("HUB30:3:3".Split(','));
-            dl.Add(portItem);
+            portIDs.Add(portItem);
 
-            return dl;
+            return portIDs;
         }
     }
 }

@@ -833,14 +833,14 @@ namespace IXVEVO.Vision.Dirctr.DNA {
                     string inComingData = myReader.ReadToEnd();
                     string[] lineData = SplitLinesOutOfFile(inComingData);
                     int i = 0;
-                    int Q = 0;
+                    int portIndex = 0;
                     for (; i < lineData.Length; i++) { 
                         string[] fixedLine = lineData[i].Split('=');
-                        Q = 0;
-                        for (; Q < inComing.Count; Q++) {
-                            if (fixedLine[0] == inComing[Q].Name && fixedLine.Length == 2) {
-                                inComing[Q].AppendToHubList(fixedLine[1]); // index 0 is the name this is the part we want
-                                LogOut.Normal(500000 + RtnCDnaDir.Code, String.Format("portlist.ini: Modifying field {0}.", inComing[Q].Name));
+                        portIndex = 0;
+                        for (; portIndex < inComing.Count; portIndex++) {
+                            if (fixedLine[0] == inComing[portIndex].Name && fixedLine.Length == 2) {
+                                inComing[portIndex].AppendToHubList(fixedLine[1]); // index 0 is the name this is the part we want
+                                LogOut.Normal(500000 + RtnCDnaDir.Code, String.Format("portlist.ini: Modifying field {0}.", inComing[portIndex].Name));
                             }
                         }
                     }
@@ -1067,20 +1067,20 @@ namespace IXVEVO.Vision.Dirctr.DNA {
             string[] subDeviceIds = new string[configurations.Count];
             int i = 0;
             string[] newSubDeviceIdsRow;
-            int QQ = 0;
+            int alternativeIndex = 0;
             bool found = false;
             string subDeviceIdString = string.Empty;
             foreach (DeviceConfiguration deviceConfig in configurations) {
                 LogOut.Dbg2(800000 + RtnCDnaDir.Code, string.Format("DB reports:{0} to be added for device:{1}.", deviceConfig.DependentDeviceID, deviceConfig.DeviceID));
                 newSubDeviceIdsRow = deviceConfig.DependentDeviceID.Split('|');
-                QQ = 0;
+                alternativeIndex = 0;
                 subDeviceIdString = string.Empty;
                 found = false;
-                for (; found == false && QQ < newSubDeviceIdsRow.Length; QQ++) {
-                    LogOut.Dbg2(800000 + RtnCDnaDir.Code, string.Format("Checking for device {0} in full list", newSubDeviceIdsRow[QQ]));
-                    if (inComingList.FindFirstIndexByDeviceID(newSubDeviceIdsRow[QQ]) != -1 && newSubDeviceIdsRow[QQ] != string.Empty) {
+                for (; found == false && alternativeIndex < newSubDeviceIdsRow.Length; alternativeIndex++) {
+                    LogOut.Dbg2(800000 + RtnCDnaDir.Code, string.Format("Checking for device {0} in full list", newSubDeviceIdsRow[alternativeIndex]));
+                    if (inComingList.FindFirstIndexByDeviceID(newSubDeviceIdsRow[alternativeIndex]) != -1 && newSubDeviceIdsRow[alternativeIndex] != string.Empty) {
                         found = true;
-                        subDeviceIdString = newSubDeviceIdsRow[QQ];
+                        subDeviceIdString = newSubDeviceIdsRow[alternativeIndex];
                     }
                 }
                 if (subDeviceIdString == string.Empty) {

@@ -12,10 +12,10 @@ namespace IXVEVO.Vision.Dirctr.DNA
         /// A hook is the VID_03F0&amp;PID_0667 parent device. IDs with three or more '&amp;' parts,
         /// such as one that adds &amp;MI_00, are USB interfaces and are left out.
         /// </summary>
-        public static bool IsHook(IDeviceItem deviceID)
+        public static bool IsHook(IDeviceItem device)
         {
             //don't include USB interfaces 
-            return ((deviceID.DeviceID.Contains("USB\\VID_03F0&PID_0667")) && deviceID.DeviceID.Split('&').Length < 3);
+            return ((device.DeviceID.Contains("USB\\VID_03F0&PID_0667")) && device.DeviceID.Split('&').Length < 3);
         }
 
         /// <summary>

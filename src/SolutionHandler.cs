@@ -176,15 +176,15 @@ namespace IXVEVO.Vision.Dirctr.DNA
                 IDeviceList dl = new DeviceList();
                 dl.Add(inComingDevice);
 
-                IList<Models.DNA.SolutionAction> dnaDeviceList = new List<Models.DNA.SolutionAction>();
+                IList<Models.DNA.SolutionAction> solutionActions = new List<Models.DNA.SolutionAction>();
                 // ApplySolutions takes JSON, so the single solution is sent as a one-element JSON
                 // array.
-                dnaDeviceList.Add(inComingSolution);
+                solutionActions.Add(inComingSolution);
 
-                Models.DNA.ExecutionResult exectuionResult = DirectorData.GetInstance().SolutionMgr.ApplySolutions(dl, Newtonsoft.Json.JsonConvert.SerializeObject(dnaDeviceList));
+                Models.DNA.ExecutionResult executionResult = DirectorData.GetInstance().SolutionMgr.ApplySolutions(dl, Newtonsoft.Json.JsonConvert.SerializeObject(solutionActions));
 
                 // Results build up here along with those from GetUIResponse until they are saved.
-                saveList.Add(exectuionResult);
+                saveList.Add(executionResult);
             }
         }
 
@@ -359,9 +359,9 @@ namespace IXVEVO.Vision.Dirctr.DNA
         /// </summary>
         internal void GetUIResponse(Models.DNA.JsonRequest inComingJsonRequest)
         {
-            Models.DNA.ExecutionResult exectuionResult = DirectorData.GetInstance().SolutionMgr.ContinueApplySolutions(inComingJsonRequest);
+            Models.DNA.ExecutionResult executionResult = DirectorData.GetInstance().SolutionMgr.ContinueApplySolutions(inComingJsonRequest);
 
-            saveList.Add(exectuionResult);
+            saveList.Add(executionResult);
         }
     }
 }
