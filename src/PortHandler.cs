@@ -799,14 +799,13 @@ namespace IXVEVO.Vision.Dirctr.DNA
         internal static string BuildPortIDFromAddress(int deviceIndex, int hubIndex, IDeviceList inComingList)
         {
             LogOut.Dbg3((800000 + RtnCDnaDir.Code), "Entered BuildPortIDFromAddress()");
-            object prefix = inComingList[deviceIndex].UsbPath;
+            string prefix = inComingList[deviceIndex].UsbPath;
 
-            string adrString = prefix as string;
-            string[] portAddress = adrString.Split(':');
+            string[] portAddress = prefix.Split(':');
 
             // An address-based ID needs more than four path segments and must lie under the
             // controller's path. Otherwise the raw UsbPath is returned.
-            if ((portAddress.Length > 4) && ((adrString + ":").StartsWith(inComingList[hubIndex].UsbPath + ":")))
+            if ((portAddress.Length > 4) && ((prefix + ":").StartsWith(inComingList[hubIndex].UsbPath + ":")))
             {
                 prefix = PortHandler.GetConnectionType(inComingList[hubIndex].Type);
                 prefix += PortHandler.MakePortHub(deviceIndex, inComingList);
@@ -814,7 +813,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
                 LogOut.Dbg2(((800000 + RtnCDnaDir.Code) + 16), string.Format("Setting end portID of {0} to: {1}", inComingList[deviceIndex].Name, prefix));
             }
 
-            return prefix.ToString();
+            return prefix;
         }
 
         internal static string GetPortIDSuffix(int deviceIndex, IDeviceList inComingList)
@@ -1113,7 +1112,7 @@ namespace IXVEVO.Vision.Dirctr.DNA
         {
             LogOut.Dbg3((800000 + RtnCDnaDir.Code), "Entered PortIDFoundInDock()");
             string returnString = string.Empty;
-            bool found = false; ;
+            bool found = false;
             int index = 0;
 
             if ((portIds.Count > 0) && (currentPortID != string.Empty))
